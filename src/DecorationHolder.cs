@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class DecorationHolder : MonoBehaviour
+{
+    public Sprite BadTexture;
+    public bool isGood { get; set; }
+    public float BadDecorationScale;
+
+    void OnEnable()
+    {
+        // Range(0, 100) gives 0 to 99, so a setting of 10 makes about 10 in 100 decorations bad.
+        int probabilityNum = Random.Range(0, 100);
+        isGood = true;
+        SpriteRenderer renderer = GetComponent<SpriteRenderer>();
+        // A very high order keeps the decoration above the other sprites.
+        renderer.sortingOrder = 1000000;
+        renderer.color = Color.white;
+        if(probabilityNum < GameSettings.Instance.ProbabilityGetBadPercent)
+        {
+            isGood = false;
+            // A bad decoration hides all its children and shows only the bad sprite.
+            foreach(var child in transform.GetAllChildrenRecursive())
+            {
+                child.gameObject.SetActive(false);
+            }
+
+            renderer.sprite = BadTexture;
+            transform.localScale = new Vector3(BadDecorationScale, BadDecorationScale, BadDecorationScale);
+        }
+    }
+}

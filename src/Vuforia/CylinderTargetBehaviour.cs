@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// A MonoBehaviour that represents a CylinderTarget.
+    /// </summary>
+    public class CylinderTargetBehaviour : CylinderTargetAbstractBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// A MonoBehaviour that represents the device tracker.
+    /// </summary>
+    public class DeviceTrackerBehaviour : DeviceTrackerAbstractBehaviour
+    {
+    }
+}
