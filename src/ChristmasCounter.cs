@@ -10,11 +10,11 @@ public class ChristmasCounter : MonoBehaviour
 		var today = DateTime.Today;
 		var counter = 0;
 
-        // .Days truncates: at 14:00 on 23 December, 10 hours remain, showing 0.
+        // Counted from midnight today, so the count holds all day: on 23 December it shows 1.
         if (today.Month != 12 || today.Day < 24)
         {
             var christmasToday = new DateTime(today.Year, 12, 24);
-			counter = (christmasToday - System.DateTime.Now).Days;
+			counter = (christmasToday - today).Days;
         }
 
 		GetComponentInChildren<ImageNumber>().Value = counter;

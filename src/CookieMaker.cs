@@ -1,4 +1,3 @@
-using LineRendering;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

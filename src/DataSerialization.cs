@@ -27,8 +27,8 @@ public class DataSerializer : MonoBehaviour
         BinaryFormatter writer = new BinaryFormatter();
 
         string folderPostFix = "/Profile" + AppController.Instance.Profiles.CurrentSelectedProfileID;
-        // File.Create truncates any existing file. The Profile folder must already exist, or this
-        // throws before the try block.
+        // File.Create truncates any existing file. The Profile folder is made if it isn't there yet.
+        Directory.CreateDirectory(Application.persistentDataPath + folderPostFix);
         FileStream file = File.Create(Application.persistentDataPath + folderPostFix + _fileName);
 
         try

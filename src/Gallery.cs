@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Sketchpad.FaceMaker.Scripts;
 using UnityEngine;
 using UnityEngine.Android;
 using UnityEngine.SceneManagement;

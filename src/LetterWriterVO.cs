@@ -56,9 +56,8 @@ public class LetterWriterVO : BaseVO {
 
     private IEnumerator RandomClipDelay()
     {
-        // Range with int arguments excludes the upper bound, so Count-1 never picks the last clip;
-        // with one clip left this is Range(0,0), which returns 0.
-        int clip = UnityEngine.Random.Range(0, _randomClips.Count-1);
+        // Range with int arguments excludes the upper bound, so any clip left can be picked.
+        int clip = UnityEngine.Random.Range(0, _randomClips.Count);
         int randomDelay = UnityEngine.Random.Range(60, 90);
 
         yield return new WaitForSeconds(randomDelay);
@@ -73,12 +72,12 @@ public class LetterWriterVO : BaseVO {
     }
 
     /// <summary>
-    /// Plays the idle swipe clip, not the swipe intro clip.
+    /// Plays the swipe intro clip.
     /// </summary>
     public void PlaySwipeIntro ()
 	{
 		StopAudio();
-		_audioCoroutine = StartCoroutine(StartVoiceOver(_swipeIdleClip, 2f, OnSwipeIntroClipEnd));
+		_audioCoroutine = StartCoroutine(StartVoiceOver(_swipeIntroClip, 2f, OnSwipeIntroClipEnd));
 	}
 	
 	private void OnSwipeIntroClipEnd ()

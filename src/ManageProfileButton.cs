@@ -1,4 +1,3 @@
-using P31.ScreenSaver.Data.Lookup;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using P31.ScreenSaver.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

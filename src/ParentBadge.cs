@@ -1,5 +1,4 @@
 using System;
-using P31.ScreenSaver.Data.Lookup;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -36,7 +36,7 @@ public class PauseController : MonoBehaviour
 
 	public void Retry ()
 	{
-		AppController.Instance.LoadScene(Application.loadedLevelName);
+		Application.LoadLevel(Application.loadedLevelName);
 	}
 
 	/// <summary>

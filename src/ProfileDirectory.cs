@@ -88,7 +88,7 @@ public class ProfileDirectory : ScriptableObject {
 
     public void DeleteProfile(int id)
     {
-        var profile = GetCurrentProfile();
+        var profile = GetProfileInfo(id);
 
         //First delete all the possible created images
         for (int i = 0; i < profile.Feed.Count; i++)

@@ -36,6 +36,14 @@ public class ProfileInfo
     public int TrailProgress;
 
     /// <summary>
+    /// NONE is an empty slot; PLAYED is a profile that has finished the intro tour.
+    /// </summary>
+    public static class ProfileStateType {
+        public const int NONE = 0;
+        public const int PLAYED = global::ProfileState.TourComplete;
+    }
+
+    /// <summary>
     /// Badge, feed and seen-state lists are left null here; CreateProfile fills them.
     /// </summary>
     public ProfileInfo(int id)

@@ -25,7 +25,7 @@ public class SFXManager : MonoBehaviour {
     
     /// <summary>
     /// The static events start with no listeners, so every Call method below throws until
-    /// Initialize has subscribed. Listeners are never removed.
+    /// Initialize has subscribed one to each. Listeners are never removed.
     /// </summary>
     public static event IntParameterId OnStackedBall;
     public static event IntParameterId OnDroppedBall;
@@ -171,6 +171,7 @@ public class SFXManager : MonoBehaviour {
         OnLifeLoosed += PlaySound_2;
         // A screen touch is raised with id 4 but plays effect 3.
         OnScreenTouched += PlaySound_3;
+        OnDestroyedBall += PlaySound_3;
         OnStackedBall += PlaySound_4;
         OnTowerTumbled += PlaySound_5;
         OnPlayLoopedSound += PlayLoopedSound;

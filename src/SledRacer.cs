@@ -171,6 +171,7 @@ public class SledRacer : MonoBehaviour
         HeartCount.text = _heartsCount.ToString();
         HealthBar.UpdateHealth(lifesCount);
         LevelManager.Reset();
+        LevelIndex = 0;
         Retry();
     }
 

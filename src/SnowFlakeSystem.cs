@@ -113,7 +113,7 @@ public class SnowFlakeSystem : MonoBehaviour
             flake.LifeTime = UnityEngine.Random.Range(LifeTime.x, LifeTime.y);
 
             UnityEngine.UI.Image[] imgs = flake.GetComponentsInChildren<UnityEngine.UI.Image>();
-            for(int i = 0; i < imgs.Length; ++i)
+            for(int i = 0; _sprite != null && i < imgs.Length; ++i)
             {
                 imgs[i].sprite = _sprite;
             }

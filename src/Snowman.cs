@@ -104,11 +104,10 @@ public class Snowman : MonoBehaviour
 
 			if (force != Vector2.zero)
 				jelly.AddForce(force);
-
-			// This runs once per ball inside the loop, so GameEnd receives one message for each
-			// snowball.
-			GameObject.Find("SnowmanStacker").SendMessage("GameEnd");
 		}
+
+		// Sent once, after every ball has been set loose.
+		GameObject.Find("SnowmanStacker").SendMessage("GameEnd");
 		destroyed = true;
 	}
 

@@ -25,6 +25,10 @@ public class waypointdemo : MonoBehaviour {
 		{
 			_currentPoint ++;
 		}
+		if (_currentPoint >= PatrolPoint.Length)
+		{
+			_currentPoint = 0;
+		}
 
 		transform.position = Vector3.MoveTowards(transform.position, PatrolPoint[_currentPoint].position, Speed * Time.deltaTime);
 	}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Device {
+    public enum CameraFacing {
+        Front,
+        Rear
+    }
+}

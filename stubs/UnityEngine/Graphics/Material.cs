@@ -1,0 +1,153 @@
+// Stand-in for the Unity engine API (Material, Shader), written for running the game's scripts outside
+// Unity. A material keeps the property values it is given, per instance.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public sealed class Shader : Object {
+        private static readonly Dictionary<string, Shader> _byName = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        private static readonly List<string> _names = new List<string>();
+        static Shader() { Engine.ResetStatics += () => _byName.Clear(); }
+
+        public int renderQueue { get; set; } = 2000;
+        public bool isSupported { get { return true; } }
+        private Shader(string name) { this.name = name; }
+
+        // Any name is found: the stand-in has no shader files, only the names the game asks for.
+        public static Shader Find(string name) {
+            if (name == null) return null;
+            if (!_byName.TryGetValue(name, out var s) || IsNull(s)) _byName[name] = s = new Shader(name);
+            return s;
+        }
+        public static int PropertyToID(string name) {
+            if (!_ids.TryGetValue(name, out var id)) { id = _names.Count + 1; _ids[name] = id; _names.Add(name); }
+            return id;
+        }
+        internal static string IDToName(int id) { return id >= 1 && id <= _names.Count ? _names[id - 1] : "#" + id; }
+    }
+
+    public class Material : Object {
+        private Dictionary<string, object> __props = new Dictionary<string, object>();
+        private Dictionary<string, Vector2> __offsets = new Dictionary<string, Vector2>();
+        private Dictionary<string, Vector2> __scales = new Dictionary<string, Vector2>();
+        private HashSet<string> __keywords = new HashSet<string>();
+        private int _renderQueue = -1;
+        private object __owner;
+        // Object.Instantiate copies a material member by member; the copy notices it is not the object
+        // that made its tables and takes its own copies of them (and no owner).
+        private Material _self;
+        private void Own() {
+            if (ReferenceEquals(_self, this)) return;
+            _self = this;
+            __props = new Dictionary<string, object>(__props);
+            __offsets = new Dictionary<string, Vector2>(__offsets);
+            __scales = new Dictionary<string, Vector2>(__scales);
+            __keywords = new HashSet<string>(__keywords);
+            __owner = null;
+        }
+        private Dictionary<string, object> _props { get { Own(); return __props; } }
+        private Dictionary<string, Vector2> _offsets { get { Own(); return __offsets; } }
+        private Dictionary<string, Vector2> _scales { get { Own(); return __scales; } }
+        private HashSet<string> _keywords { get { Own(); return __keywords; } }
+        // The renderer that made this material as its own instance (Renderer.material), if any.
+        internal object Owner { get { Own(); return __owner; } set { Own(); __owner = value; } }
+
+        public Material(Shader shader) { _self = this; this.shader = shader; name = ""; }
+        public Material(Material source) {
+            _self = this;
+            name = source.name;
+            CopyFrom(source);
+        }
+        public Material(string contents) { _self = this; shader = Shader.Find("Standard"); name = ""; }
+
+        private void CopyFrom(Material source) {
+            shader = source.shader;
+            _renderQueue = source._renderQueue;
+            foreach (var p in source._props) _props[p.Key] = p.Value;
+            foreach (var p in source._offsets) _offsets[p.Key] = p.Value;
+            foreach (var p in source._scales) _scales[p.Key] = p.Value;
+            _keywords.UnionWith(source._keywords);
+        }
+        public void CopyPropertiesFromMaterial(Material mat) { CopyFrom(mat); }
+
+        internal Material Instantiated(object owner) {
+            var m = new Material(this) { name = name + " (Instance)" };
+            m.Owner = owner;
+            return m;
+        }
+
+        public Shader shader { get; set; }
+        public int renderQueue {
+            get { return _renderQueue >= 0 ? _renderQueue : shader != null ? shader.renderQueue : 2000; }
+            set { _renderQueue = value; }
+        }
+        public string[] shaderKeywords { get { return new List<string>(_keywords).ToArray(); } set { _keywords.Clear(); if (value != null) _keywords.UnionWith(value); } }
+        public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
+        public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
+        public int passCount { get { return 1; } }
+        public void SetPass(int pass) { }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+
+        // The stand-in does not know the shaders' property lists: a property exists once it is set, and
+        // the common ones (_Color, _MainTex) always exist.
+        public bool HasProperty(string name) { return _props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
+        public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
+
+        private T Get<T>(string name, T fallback) { return _props.TryGetValue(name, out var v) && v is T t ? t : fallback; }
+
+        public void SetColor(string name, Color value) { _props[name] = value; }
+        public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
+        public Color GetColor(string name) {
+            if (_props.TryGetValue(name, out var v) && v is Vector4 vec) return vec;
+            return Get(name, name == "_Color" ? Color.white : Color.clear);
+        }
+        public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
+
+        public void SetFloat(string name, float value) { _props[name] = value; }
+        public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
+        public float GetFloat(string name) {
+            if (_props.TryGetValue(name, out var v) && v is int i) return i;
+            return Get(name, 0f);
+        }
+        public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
+        public void SetInt(string name, int value) { SetFloat(name, value); }
+        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
+        public int GetInt(string name) { return (int)GetFloat(name); }
+        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
+
+        public void SetVector(string name, Vector4 value) { _props[name] = value; }
+        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
+        public Vector4 GetVector(string name) {
+            if (_props.TryGetValue(name, out var v) && v is Color c) return c;
+            return Get(name, Vector4.zero);
+        }
+        public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
+
+        public void SetTexture(string name, Texture value) { _props[name] = value; }
+        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
+        public Texture GetTexture(string name) { var t = Get<Texture>(name, null); return IsNull(t) ? null : t; }
+        public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
+
+        public void SetTextureOffset(string name, Vector2 value) { _offsets[name] = value; }
+        public Vector2 GetTextureOffset(string name) { return _offsets.TryGetValue(name, out var v) ? v : Vector2.zero; }
+        public void SetTextureScale(string name, Vector2 value) { _scales[name] = value; }
+        public Vector2 GetTextureScale(string name) { return _scales.TryGetValue(name, out var v) ? v : Vector2.one; }
+
+        public void SetMatrix(string name, Matrix4x4 value) { _props[name] = value; }
+        public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
+        public void SetFloatArray(string name, float[] values) { _props[name] = (float[])values.Clone(); }
+        public void SetColorArray(string name, Color[] values) { _props[name] = (Color[])values.Clone(); }
+        public void SetVectorArray(string name, Vector4[] values) { _props[name] = (Vector4[])values.Clone(); }
+
+        public void Lerp(Material start, Material end, float t) {
+            foreach (var p in start._props)
+                if (p.Value is Color a && end._props.TryGetValue(p.Key, out var bv) && bv is Color b) _props[p.Key] = Color.Lerp(a, b, t);
+                else if (p.Value is float fa && end._props.TryGetValue(p.Key, out var fb) && fb is float fbb) _props[p.Key] = Mathf.Lerp(fa, fbb, t);
+        }
+    }
+}

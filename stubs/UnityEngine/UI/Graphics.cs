@@ -1,0 +1,164 @@
+// Stand-in for the Unity engine API (UnityEngine.UI graphics: Graphic, Image, RawImage, Text, Mask), written for
+// running the game's scripts outside Unity. Nothing is drawn: the graphics keep their values, and cross-fades set
+// the target of the CanvasRenderer at once.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine {
+    public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public sealed class CanvasRenderer : Component {
+        private Color _color = Color.white;
+        public Color GetColor() { return _color; }
+        public void SetColor(Color color) { _color = color; }
+        public float GetAlpha() { return _color.a; }
+        public void SetAlpha(float alpha) { _color.a = alpha; }
+        public bool cull { get; set; }
+    }
+}
+
+namespace UnityEngine.UI {
+    public abstract class Graphic : UIBehaviour {
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private bool m_RaycastTarget = true;
+        [SerializeField] private Material m_Material;
+
+        // A graphic lives on a RectTransform: a plain Transform is swapped for one, as Unity does.
+        protected override void Awake() {
+            base.Awake();
+            if (!(transform is RectTransform)) gameObject.AddComponent<RectTransform>();
+        }
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        public virtual Texture mainTexture { get { return null; } }
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+
+        // The nearest enabled Canvas at or above this object.
+        public Canvas canvas {
+            get {
+                for (var t = transform; t != null; t = t.parent) {
+                    var c = t.GetComponent<Canvas>();
+                    if (c != null && c.enabled) return c;
+                }
+                return null;
+            }
+        }
+
+        public CanvasRenderer canvasRenderer {
+            get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
+        }
+
+        public virtual void SetAllDirty() { }
+        public virtual void SetLayoutDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+        public virtual void SetNativeSize() { }
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
+
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) {
+            CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
+        }
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB) {
+            var c = canvasRenderer.GetColor();
+            if (useRGB) { c.r = targetColor.r; c.g = targetColor.g; c.b = targetColor.b; }
+            if (useAlpha) c.a = targetColor.a;
+            canvasRenderer.SetColor(c);
+        }
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
+    }
+
+    public abstract class MaskableGraphic : Graphic {
+        [SerializeField] private bool m_Maskable = true;
+        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
+    }
+
+    public class Image : MaskableGraphic {
+        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Type m_Type = Type.Simple;
+        [SerializeField] private bool m_PreserveAspect;
+        [SerializeField] private bool m_FillCenter = true;
+        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
+        [SerializeField] private float m_FillAmount = 1f;
+        [SerializeField] private bool m_FillClockwise = true;
+        [SerializeField] private int m_FillOrigin;
+        private Sprite _overrideSprite;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Sprite overrideSprite { get { return _overrideSprite != null ? _overrideSprite : m_Sprite; } set { _overrideSprite = value; } }
+        public Type type { get { return m_Type; } set { m_Type = value; } }
+        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
+        public bool fillCenter { get { return m_FillCenter; } set { m_FillCenter = value; } }
+        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
+        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
+        public override Texture mainTexture { get { var s = overrideSprite; return s != null ? s.texture : null; } }
+
+        // Sprite pixels per canvas unit: the sprite's pixels per unit over the canvas reference (100).
+        public float pixelsPerUnit {
+            get {
+                var s = overrideSprite;
+                float spritePpu = s != null ? s.pixelsPerUnit : 100f;
+                var c = canvas;
+                float refPpu = c != null ? c.referencePixelsPerUnit : 100f;
+                return refPpu <= 0f ? spritePpu / 100f : spritePpu / refPpu;
+            }
+        }
+
+        // The sprite's size in canvas units (zero without a sprite); what a layout asks of the image.
+        public float preferredWidth { get { var s = overrideSprite; return s == null ? 0f : s.rect.width / pixelsPerUnit; } }
+        public float preferredHeight { get { var s = overrideSprite; return s == null ? 0f : s.rect.height / pixelsPerUnit; } }
+
+        public override void SetNativeSize() {
+            if (overrideSprite == null || rectTransform == null) return;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
+        }
+    }
+
+    public class RawImage : MaskableGraphic {
+        [SerializeField] private Texture m_Texture;
+        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
+        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
+        public override Texture mainTexture { get { return m_Texture; } }
+
+        public override void SetNativeSize() {
+            if (m_Texture == null || rectTransform == null) return;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
+        }
+    }
+
+    public class Text : MaskableGraphic {
+        [SerializeField] private string m_Text = "";
+        [SerializeField] private int m_FontSize = 14;
+        [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        [SerializeField] private bool m_RichText = true;
+        [SerializeField] private bool m_BestFit;
+        [SerializeField] private float m_LineSpacing = 1f;
+
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
+        public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
+        public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
+        public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
+    }
+
+    public class Mask : UIBehaviour {
+        [SerializeField] private bool m_ShowMaskGraphic = true;
+        public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public Graphic graphic { get { return GetComponent<Graphic>(); } }
+    }
+
+    public class RectMask2D : UIBehaviour {
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+    }
+}
