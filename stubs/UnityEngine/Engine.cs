@@ -29,6 +29,8 @@ namespace UnityEngine {
 
         /// <summary>Fresh world: no objects, time at zero, prefs read from the given data folder.</summary>
         public static void Reset(string persistentDataPath) {
+            // Objects of the old world count as destroyed (Unity's null) without running their callbacks.
+            foreach (var go in _objects) { go._destroyed = true; foreach (var c in go.Components) c._destroyed = true; }
             _objects.Clear(); _behaviours.Clear(); _destroys.Clear(); _scenes.Clear();
             PendingLoad = null; FrameCount = 0; InEndOfFrame = false; Log.Clear();
             Directory.CreateDirectory(persistentDataPath);
