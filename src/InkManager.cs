@@ -42,6 +42,13 @@ public class InkManager : MonoBehaviour
     private int _inkIndex = -1;
     private bool _drawingEnabled = true;
     private InkBase _currentStroke;
+    /// <summary>
+    /// With a DataSaver: brushes finished by an ink change, newest first, with copies of their
+    /// points (the recorder hands its points out again). They stay children, so ClearAll still
+    /// removes them, until SaveCurrentBrush stores them on the page.
+    /// </summary>
+    private readonly List<KeyValuePair<InkBase, List<List<LineRecorder.LinePoint>>>> _unsavedBrushes =
+        new List<KeyValuePair<InkBase, List<List<LineRecorder.LinePoint>>>>();
     private int _segmentCount;
     private float _nextZ;
 
@@ -84,7 +91,7 @@ public class InkManager : MonoBehaviour
         {
             if (_lineRecorder == value)
                 return;
-            SaveCurrentBrush();
+            FinishCurrentBrush();
             _lineRecorder = value;
             if (_lineRecorder != null)
                 _lineRecorder.ClearLine();
@@ -151,7 +158,7 @@ public class InkManager : MonoBehaviour
         int index = FindInk(brushType);
         if (index == _inkIndex)
             return;
-        SaveCurrentBrush();
+        FinishCurrentBrush();
         _inkIndex = index;
     }
 
@@ -173,6 +180,7 @@ public class InkManager : MonoBehaviour
     public void ClearAll()
     {
         _currentStroke = null;
+        _unsavedBrushes.Clear();
         _segmentCount = 0;
         _nextZ = 0f;
         if (_lineRecorder != null)
@@ -187,23 +195,59 @@ public class InkManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Finishes the pending brush: with a DataSaver its segments are stored and the stroke, child
-    /// 0, is moved onto the page; without one it stays here. The next point starts a new stroke.
+    /// Finishes the pending brush and, with a DataSaver, stores it and the brushes finished before
+    /// it: each one's segments go to DataSaver.SaveBrush, which moves child 0, the newest stroke,
+    /// onto the page. Without a DataSaver the strokes stay here. The next point starts a new stroke.
     /// </summary>
     public void SaveCurrentBrush()
+    {
+        FinishCurrentBrush();
+        if (_dataSaver == null)
+            return;
+        foreach (var brush in _unsavedBrushes)
+        {
+            if (brush.Key != null)
+                _dataSaver.SaveBrush(brush.Value, brush.Key.Ink, brush.Key.transform.localPosition.z);
+        }
+        _unsavedBrushes.Clear();
+    }
+
+    /// <summary>
+    /// Ends the pending brush: its stroke is finished and stays a child; the recorder starts empty.
+    /// </summary>
+    private void FinishCurrentBrush()
     {
         if (_currentStroke != null)
         {
             _lineRecorder.EndSegment();
             UpdateStroke();
             if (_dataSaver != null)
-                _dataSaver.SaveBrush(_lineRecorder.lineSegments, _currentStroke.Ink, _currentStroke.transform.localPosition.z);
+                _unsavedBrushes.Insert(0, new KeyValuePair<InkBase, List<List<LineRecorder.LinePoint>>>(_currentStroke, CopySegments(_lineRecorder.lineSegments)));
             _currentStroke.Finish();
             _currentStroke = null;
         }
         _segmentCount = 0;
         if (_lineRecorder != null)
             _lineRecorder.ClearLine();
+    }
+
+    private static List<List<LineRecorder.LinePoint>> CopySegments(List<List<LineRecorder.LinePoint>> segments)
+    {
+        var copy = new List<List<LineRecorder.LinePoint>>(segments.Count);
+        foreach (var segment in segments)
+        {
+            var points = new List<LineRecorder.LinePoint>(segment.Count);
+            foreach (var p in segment)
+            {
+                points.Add(new LineRecorder.LinePoint
+                {
+                    pos = p.pos, normal = p.normal, color = p.color, width = p.width, progress = p.progress,
+                    creationTime = p.creationTime, absoluteIndex = p.absoluteIndex, relativeIndex = p.relativeIndex
+                });
+            }
+            copy.Add(points);
+        }
+        return copy;
     }
 
     /// <summary>

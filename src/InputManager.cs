@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// One tap per finger index, merging that touch and the mouse. A tap is read once per frame, so
-/// every caller in a frame sees the same press and release.
+/// One tap per finger index, merging that touch and the mouse. A tap is read from this frame's
+/// input, so every caller in a frame sees the same press and release.
 /// </summary>
 public static class InputManager {
     private static readonly Dictionary<int, Tap> _taps = new Dictionary<int, Tap>();
@@ -12,10 +12,9 @@ public static class InputManager {
         Tap tap;
         if (!_taps.TryGetValue(index, out tap)) {
             tap = new Tap();
-            tap.Init(index);
             _taps[index] = tap;
         }
-        tap.Refresh();
+        tap.Init(index);
         return tap;
     }
 }
@@ -26,32 +25,23 @@ public class Tap {
     public bool up;
     public bool press;
 
-    private int _index;
-    private int _frame = -1;
-
+    /// <summary>
+    /// Reads touch index for this frame; with no such touch, tap 0 reads the mouse.
+    /// </summary>
     public void Init(int index) {
-        _index = index;
-        _frame = -1;
-        down = up = press = false;
-    }
-
-    internal void Refresh() {
-        if (_frame == Time.frameCount) {
-            return;
-        }
-        _frame = Time.frameCount;
-
-        var wasPressed = press;
-        press = false;
-        if (Input.touchCount > _index) {
-            var touch = Input.GetTouch(_index);
+        if (Input.touchCount > index) {
+            var touch = Input.GetTouch(index);
             position = touch.position;
-            press = touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
-        } else if (_index == 0) {
+            down = touch.phase == TouchPhase.Began;
+            up = touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
+            press = !up;
+        } else if (index == 0) {
             position = Input.mousePosition;
+            down = Input.GetMouseButtonDown(0);
+            up = Input.GetMouseButtonUp(0);
             press = Input.GetMouseButton(0);
+        } else {
+            down = up = press = false;
         }
-        down = press && !wasPressed;
-        up = !press && wasPressed;
     }
 }
