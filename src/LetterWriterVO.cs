@@ -56,8 +56,6 @@ public class LetterWriterVO : BaseVO {
 
     private IEnumerator RandomClipDelay()
     {
-        // Range with int arguments excludes the upper bound, so any clip left can be picked.
-        int clip = UnityEngine.Random.Range(0, _randomClips.Count);
         int randomDelay = UnityEngine.Random.Range(60, 90);
 
         yield return new WaitForSeconds(randomDelay);
@@ -65,6 +63,9 @@ public class LetterWriterVO : BaseVO {
 		// Each random clip plays once and is removed, so the chain stops once the list is empty.
 		if (_randomClips.Count > 0)
         {
+            // Drawn after the wait, as another chain may have removed a clip meanwhile. Range with
+            // int arguments excludes the upper bound, so any clip left can be picked.
+            int clip = UnityEngine.Random.Range(0, _randomClips.Count);
             StopAudio();
             _audioCoroutine = StartCoroutine(StartVoiceOver(_randomClips[clip], 0f, OnRandomClipEnd));
             _randomClips.RemoveAt(clip);

@@ -124,6 +124,7 @@ public class SledRacer : MonoBehaviour
         _timeSlidingBegun = Time.time;
         _isSliding = true;
         Camera.main.SendMessage("StartZoomFollowing", SledgeGo);
+        OnThrowEvent.Invoke();
     }
 
     public void Continue()
