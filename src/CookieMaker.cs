@@ -58,6 +58,8 @@ public class CookieMaker : AGame
         // Destroys each item's object but does not clear the _items list itself.
         for (int i = 0; i < _items.Count; ++i)
             Destroy(_items[i].gameObject);
+        foreach (Transform sticker in StickerParent)
+            Destroy(sticker.gameObject);
     }
 
     public bool ToggleValue { get; set; }

@@ -35,6 +35,11 @@ public class StickerController : MonoBehaviour, IPointerDownHandler, IPointerUpH
     }
 
     public void OnPointerUp(PointerEventData eventData) {
+        // A drag starting from the button (the list takes it) also sends this; the sticker then
+        // keeps following the finger.
+        if (eventData.dragging) {
+            return;
+        }
         _released = true;
         // A tap that did not drag the sticker away tosses it onto the cookie.
         if (_sticker != null && Vector2.Distance(eventData.position, _downPosition) < 50f) {

@@ -1,13 +1,13 @@
 // Stand-in for the Google Play OBB Downloader plugin (GooglePlayDownloader), written for running the game outside the app store.
 // Expansion files are looked for, as real files, in persistentDataPath/obb under the fixed names
-// "main.1.com.bridalin.wishwriter.obb" and "patch.1.com.bridalin.wishwriter.obb" (version code 1 and the app's
-// package); FetchOBB only records the request: the store download is not rebuilt.
+// "main.1.com.game.obb" and "patch.1.com.game.obb" (version code 1 and a neutral package id);
+// FetchOBB only records the request: the store download is not rebuilt.
 using System.IO;
 using UnityEngine;
 
 public static class GooglePlayDownloader {
-    public const string MainObbName = "main.1.com.bridalin.wishwriter.obb";
-    public const string PatchObbName = "patch.1.com.bridalin.wishwriter.obb";
+    public const string MainObbName = "main.1.com.game.obb";
+    public const string PatchObbName = "patch.1.com.game.obb";
 
     /// <summary>How many times the game asked the store to download the expansion files.</summary>
     public static int FetchRequests { get; private set; }

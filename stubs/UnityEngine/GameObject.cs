@@ -61,7 +61,7 @@ namespace UnityEngine {
 
         internal void ReplaceTransform(Transform t) {
             var old = _transform;
-            Components[Components.IndexOf(old)] = t;
+            Components[Components.FindIndex(c => ReferenceEquals(c, old))] = t;
             _transform = t;
             t.TakeOver(old);
         }
@@ -170,7 +170,7 @@ namespace UnityEngine {
                 if (active) c.OnDeactivated(true);
                 c.OnDestroyed(active || _awoken);
             }
-            if (transform.parent != null) transform.parent.Children.Remove(transform);
+            if (transform.parent != null) transform.parent.Children.RemoveAll(c => ReferenceEquals(c, transform));
             base.DestroyNow();
             Engine.Unregister(this);
         }
@@ -217,7 +217,7 @@ namespace UnityEngine {
             bool active = _gameObject.activeInHierarchy;
             if (active) OnDeactivated(true);
             OnDestroyed(_awakeCalled);
-            _gameObject.Components.Remove(this);
+            _gameObject.Components.RemoveAll(c => ReferenceEquals(c, this));
         }
     }
 

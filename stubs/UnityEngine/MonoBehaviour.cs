@@ -57,6 +57,8 @@ namespace UnityEngine {
                 var y = Routine.Current;
                 Waiting = y;
                 WaitFrame = Engine.FrameCount;
+                // A wait for the end of the frame begun at the end of a frame lasts until the next frame's end.
+                if (y is WaitForEndOfFrame && Engine.InEndOfFrame) WaitFrame++;
                 if (y is WaitForSeconds w) WaitUntil = Time.time + w.Seconds;
                 if (y is IEnumerator nested && !(y is CustomYieldInstruction)) Waiting = Owner.StartCoroutine(nested);
                 if (!Ready()) return;

@@ -23,7 +23,9 @@ namespace UnityEngine {
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) {
             var o = other as Object;
-            if (o == null && other != null) return false;
+            // As in Unity: only a non-Object is unequal outright, so a destroyed object still equals itself
+            // (and a parent's child list can drop it).
+            if (o == null && other != null && !(other is Object)) return false;
             return this == o;
         }
 

@@ -61,6 +61,8 @@ namespace UnityEngine {
             loadedLevelName = "";
             OpenedUrls.Clear();
             QuitCount = 0;
+            Screen.orientation = ScreenOrientation.LandscapeLeft;
+            QualitySettings.vSyncCount = 0;
         }
 
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }

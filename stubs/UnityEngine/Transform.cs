@@ -23,7 +23,7 @@ namespace UnityEngine {
         internal void TakeOver(Transform old) {
             CopyLocalFrom(old);
             _parent = old._parent;
-            if (_parent != null) _parent.Children[_parent.Children.IndexOf(old)] = this;
+            if (_parent != null) _parent.Children[_parent.Children.FindIndex(c => ReferenceEquals(c, old))] = this;
             Children.AddRange(old.Children);
             foreach (var c in Children) c._parent = this;
         }
@@ -38,7 +38,7 @@ namespace UnityEngine {
             if (p == this) return;
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
             bool wasActive = gameObject.activeInHierarchy;
-            if (_parent != null) _parent.Children.Remove(this);
+            if (_parent != null) _parent.Children.RemoveAll(c => ReferenceEquals(c, this));
             _parent = Object.IsNull(p) ? null : p;
             if (_parent != null) _parent.Children.Add(this);
             if (worldPositionStays) {
@@ -67,10 +67,10 @@ namespace UnityEngine {
         }
         public Transform FindChild(string n) { return Find(n); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.IndexOf(this); }
+        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.FindIndex(c => ReferenceEquals(c, this)); }
         public void SetSiblingIndex(int index) {
             if (_parent == null) return;
-            _parent.Children.Remove(this);
+            _parent.Children.RemoveAll(c => ReferenceEquals(c, this));
             _parent.Children.Insert(Mathf.Clamp(index, 0, _parent.Children.Count), this);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
