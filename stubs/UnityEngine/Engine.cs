@@ -73,8 +73,6 @@ namespace UnityEngine {
             foreach (Transform c in go.transform) Unprefab(c.gameObject);
         }
 
-        public static IEnumerable<GameObject> Objects { get { return _objects.Where(o => !o._destroyed); } }
-
         /// <summary>Runs one frame with the given deltaTime (unscaled seconds).</summary>
         public static void Frame(float deltaTime = 1f / 60f) {
             FrameCount++;
@@ -95,7 +93,6 @@ namespace UnityEngine {
             InEndOfFrame = false;
             RunDestroys();
             if (PendingLoad != null) PendingLoad.Tick();
-            Input.EndFrame();
         }
 
         /// <summary>Runs frames until the given simulated seconds have passed.</summary>

@@ -40,7 +40,6 @@ namespace UnityEngine {
             _keysDown.UnionWith(_keysNext);
             _keysNext.Clear();
         }
-        internal static void EndFrame() { }
 
         internal static void SetTouches(Touch[] touches) { _touches = touches.ToArray(); }
         internal static void SetMouse(Vector3 position, bool held) { _mouse = position; _mouseHeldNext = held; }

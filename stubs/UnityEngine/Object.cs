@@ -7,15 +7,12 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
-
     public class Object {
         private static int _nextId = 1;
         private int _id = _nextId++;
         internal bool _destroyed;
 
         public virtual string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return _id; }
 
@@ -96,6 +93,7 @@ namespace UnityEngine {
                 var copy = (Object)original.MemberwiseClone();
                 copy._destroyedReset();
                 copy._id = _nextId++;
+                copy.OnCloned();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -115,6 +113,9 @@ namespace UnityEngine {
         }
 
         internal void _destroyedReset() { _destroyed = false; }
+
+        // Called on the member-by-member copy Instantiate makes of an asset, so it can take its own tables.
+        internal virtual void OnCloned() { }
 
         private static GameObject CloneTree(GameObject src, Dictionary<object, object> map) {
             var go = new GameObject(src.name, src.transform is RectTransform, false);

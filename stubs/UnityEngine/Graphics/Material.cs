@@ -27,38 +27,29 @@ namespace UnityEngine {
     }
 
     public class Material : Object {
-        private Dictionary<string, object> __props = new Dictionary<string, object>();
-        private Dictionary<string, Vector2> __offsets = new Dictionary<string, Vector2>();
-        private Dictionary<string, Vector2> __scales = new Dictionary<string, Vector2>();
-        private HashSet<string> __keywords = new HashSet<string>();
+        private Dictionary<string, object> _props = new Dictionary<string, object>();
+        private Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
+        private Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
+        private HashSet<string> _keywords = new HashSet<string>();
         private int _renderQueue = -1;
-        private object __owner;
-        // Object.Instantiate copies a material member by member; the copy notices it is not the object
-        // that made its tables and takes its own copies of them (and no owner).
-        private Material _self;
-        private void Own() {
-            if (ReferenceEquals(_self, this)) return;
-            _self = this;
-            __props = new Dictionary<string, object>(__props);
-            __offsets = new Dictionary<string, Vector2>(__offsets);
-            __scales = new Dictionary<string, Vector2>(__scales);
-            __keywords = new HashSet<string>(__keywords);
-            __owner = null;
-        }
-        private Dictionary<string, object> _props { get { Own(); return __props; } }
-        private Dictionary<string, Vector2> _offsets { get { Own(); return __offsets; } }
-        private Dictionary<string, Vector2> _scales { get { Own(); return __scales; } }
-        private HashSet<string> _keywords { get { Own(); return __keywords; } }
         // The renderer that made this material as its own instance (Renderer.material), if any.
-        internal object Owner { get { Own(); return __owner; } set { Own(); __owner = value; } }
+        internal object Owner;
 
-        public Material(Shader shader) { _self = this; this.shader = shader; name = ""; }
+        // Object.Instantiate copies a material member by member; the copy takes its own tables (and no owner).
+        internal override void OnCloned() {
+            _props = new Dictionary<string, object>(_props);
+            _offsets = new Dictionary<string, Vector2>(_offsets);
+            _scales = new Dictionary<string, Vector2>(_scales);
+            _keywords = new HashSet<string>(_keywords);
+            Owner = null;
+        }
+
+        public Material(Shader shader) { this.shader = shader; name = ""; }
         public Material(Material source) {
-            _self = this;
             name = source.name;
             CopyFrom(source);
         }
-        public Material(string contents) { _self = this; shader = Shader.Find("Standard"); name = ""; }
+        public Material(string contents) { shader = Shader.Find("Standard"); name = ""; }
 
         private void CopyFrom(Material source) {
             shader = source.shader;

@@ -28,13 +28,9 @@ namespace UnityEngine {
     }
 
     public class Texture2D : Texture {
-        private Color32[] __pixels;
+        private Color32[] _pixels;
         // Object.Instantiate copies a texture member by member; the copy takes its own pixel array.
-        private Texture2D _self;
-        private Color32[] _pixels {
-            get { if (!ReferenceEquals(_self, this)) { _self = this; __pixels = (Color32[])__pixels.Clone(); } return __pixels; }
-            set { _self = this; __pixels = value; }
-        }
+        internal override void OnCloned() { _pixels = (Color32[])_pixels.Clone(); }
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
         public bool isReadable { get { return true; } }
@@ -127,12 +123,8 @@ namespace UnityEngine {
         public void SetPixels(Color[] colors, int miplevel) { CheckMip(miplevel); SetPixels(0, 0, _width, _height, colors, 0); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) { SetPixels(x, y, blockWidth, blockHeight, colors, 0); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) {
-            CheckMip(miplevel);
-            CheckBlock(x, y, blockWidth, blockHeight);
             if (colors == null) throw new ArgumentNullException("colors");
-            if (colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) _pixels[(y + j) * _width + x + i] = Store(colors[j * blockWidth + i]);
+            SetPixels32(x, y, blockWidth, blockHeight, Array.ConvertAll(colors, c => (Color32)c), miplevel);
         }
         public void SetPixels32(Color32[] colors) { SetPixels32(colors, 0); }
         public void SetPixels32(Color32[] colors, int miplevel) { CheckMip(miplevel); SetPixels32(0, 0, _width, _height, colors, 0); }
