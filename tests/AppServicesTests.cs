@@ -11,32 +11,6 @@ using Xunit;
 
 /// <summary>App-wide services: purchase and restore, settings, sound, pause, platform set-up, expansion file, countdown.</summary>
 public class AppServicesTests {
-    /// <summary>Starts the program in "Start"; every scene holds an AppControllerLoader, plus what its builder makes.</summary>
-    internal static AppController StartApp(params (string name, Action build)[] scenes) {
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(prefab); Host.MakeTransitionScene(); });
-        foreach (var s in scenes) Engine.RegisterScene(s.name, () => { Host.MakeLoader(prefab); s.build?.Invoke(); });
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
-        return AppController.Instance;
-    }
-
-    /// <summary>Builds a component on an inactive object, sets its inspector fields, then wakes it.</summary>
-    internal static T Make<T>(string name, params (string field, object value)[] fields) where T : Component {
-        return (T)Make(typeof(T), name, fields);
-    }
-
-    internal static Component Make(Type type, string name, params (string field, object value)[] fields) {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        var c = go.AddComponent(type);
-        foreach (var f in fields) Host.SetField(c, f.field, f.value);
-        go.SetActive(true);
-        return c;
-    }
-
-    private static (string, Action) Scene(string name, Action build = null) { return (name, build); }
     private static PointerEventData Click() { return new PointerEventData(null); }
 
     [Fact]
@@ -45,7 +19,7 @@ public class AppServicesTests {
         Purchaser purchaser = null;
         Text label = null;
         GameObject editorButton = null;
-        var paywall = Scene("Unlock", () => {
+        var paywall = World.Scene("Unlock", () => {
             var go = new GameObject("Paywall");
             go.SetActive(false);
             Host.SetField(go.AddComponent<CheckUnlock>(), "_sceneToLoad", "ProfileSelection");
@@ -58,7 +32,7 @@ public class AppServicesTests {
             editorButton.transform.SetParent(go.transform, false);
             go.SetActive(true);
         });
-        var app = StartApp(paywall, Scene("ProfileSelection"));
+        var app = World.StartApp(paywall, World.Scene("ProfileSelection"));
         app.LoadScene("Unlock");
         World.Frames(10);
         Assert.Equal("Unlock", Application.loadedLevelName);
@@ -82,7 +56,7 @@ public class AppServicesTests {
         Assert.Equal("ProfileSelection", Application.loadedLevelName);
 
         world.Restart();
-        app = StartApp(paywall, Scene("ProfileSelection"));
+        app = World.StartApp(paywall, World.Scene("ProfileSelection"));
         Assert.True(app.Profiles.IsGameUnlocked());
         app.LoadScene("Unlock");
         World.Frames(20);
@@ -92,7 +66,7 @@ public class AppServicesTests {
     [Fact]
     public void RestoringPurchasesShowsTheAlertAndUnlocksOnlyWhatWasBought() {
         using var world = new World();
-        var app = StartApp(Scene("ProfileSelection"));
+        var app = World.StartApp(World.Scene("ProfileSelection"));
         var settings = new GameObject("Settings").AddComponent<SettingsPanel>();
 
         settings.RestorePurchases();
@@ -114,7 +88,7 @@ public class AppServicesTests {
     [Fact]
     public void SettingsPagesShareOpenUrlAndAnalyticsClicksAreLogged() {
         using var world = new World();
-        var app = StartApp();
+        var app = World.StartApp();
         var canvas = new GameObject("Canvas", typeof(RectTransform));
         GameObject Page(string name, bool active) {
             var go = new GameObject(name, typeof(RectTransform));
@@ -128,7 +102,7 @@ public class AppServicesTests {
         var about = Page("About", false).AddComponent<SimpleShowHide>();
         var terms = Page("Terms", false).AddComponent<SimpleShowHide>();
         var manage = Page("ManageProfiles", true).AddComponent<SimpleShowHide>();
-        var panel = Make<SettingsPanel>("Settings", ("_settingsPanel", settingsPage.GetComponent<Panel>()),
+        var panel = World.Make<SettingsPanel>("Settings", ("_settingsPanel", settingsPage.GetComponent<Panel>()),
             ("_aboutPanel", about), ("_termsPanel", terms), ("_manageProfilesPanel", manage),
             ("_appShareButton", (RectTransform)Page("Share", true).transform));
 
@@ -151,7 +125,7 @@ public class AppServicesTests {
         link.OnPointerClick(Click());
         Assert.Equal(new[] { "https://example.org/privacy" }, Application.OpenedUrls);
 
-        Make<AnalyticsClick>("Help", ("_eventCategory", "Parents"), ("_eventAction", "Help"), ("_eventLabel", "Settings"))
+        World.Make<AnalyticsClick>("Help", ("_eventCategory", "Parents"), ("_eventAction", "Help"), ("_eventLabel", "Settings"))
             .OnPointerClick(Click());
         Assert.Equal(new[] { "Settings/AboutApp", "Settings/Terms", "Settings/ShareApp", "Parents/Help/Settings" }, app.Analytics.Events);
     }
@@ -197,7 +171,7 @@ public class AppServicesTests {
     [Fact]
     public void PauseStopsTimeCloseResumesAndRetryReloadsTheSceneUnpaused() {
         using var world = new World();
-        var app = StartApp(Scene("Game", () => new GameObject("Pause", typeof(Canvas), typeof(PauseController))));
+        var app = World.StartApp(World.Scene("Game", () => new GameObject("Pause", typeof(Canvas), typeof(PauseController))));
         app.LoadScene("Game");
         World.Frames(10);
         var pause = UnityEngine.Object.FindObjectOfType<PauseController>();
@@ -229,23 +203,23 @@ public class AppServicesTests {
     public void PlatformSetUpHidesContentSetsScreenAndFrameRatesAndQuitsOnEscape() {
         using var world = new World();
         Application.platform = RuntimePlatform.Android;
-        var notOnAndroid = Make<PlatformSpecificContent>("NotOnAndroid", ("AndroidEnabled", false));
-        var notOnIos = Make<PlatformSpecificContent>("NotOnIos", ("IPhoneEnabled", false), ("EditorEnabled", false));
+        var notOnAndroid = World.Make<PlatformSpecificContent>("NotOnAndroid", ("AndroidEnabled", false));
+        var notOnIos = World.Make<PlatformSpecificContent>("NotOnIos", ("IPhoneEnabled", false), ("EditorEnabled", false));
         Assert.False(notOnAndroid.gameObject.activeSelf);
         Assert.True(notOnIos.gameObject.activeSelf);
 
-        Make<Orientation>("Orientation", ("_orientation", ScreenOrientation.Portrait));
+        World.Make<Orientation>("Orientation", ("_orientation", ScreenOrientation.Portrait));
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
-        Make<Orientation>("Unset");
+        World.Make<Orientation>("Unset");
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
         Screen.orientation = ScreenOrientation.LandscapeLeft;
         var vsync = typeof(VSyncCount).GetNestedType("VSync", System.Reflection.BindingFlags.NonPublic);
-        Make<VSyncCount>("VSync", ("_syncCount", Enum.ToObject(vsync, 2)));
+        World.Make<VSyncCount>("VSync", ("_syncCount", Enum.ToObject(vsync, 2)));
         Assert.Equal(2, QualitySettings.vSyncCount);
-        Make(typeof(VSyncCount).Assembly.GetType("TargetFramerate"), "Framerate", ("_frameRate", 45));   // an internal class
+        World.Make(typeof(VSyncCount).Assembly.GetType("TargetFramerate"), "Framerate", ("_frameRate", 45));   // an internal class
         Assert.Equal(45, Application.targetFrameRate);
 
-        Make<TouchDirectedFramerate>("TouchRate", ("_activeFrameRate", 50), ("_idleFrameRate", 20));
+        World.Make<TouchDirectedFramerate>("TouchRate", ("_activeFrameRate", 50), ("_idleFrameRate", 20));
         Engine.Frame();
         Assert.Equal(50, Application.targetFrameRate);
         Engine.Run(0.6f);
@@ -273,7 +247,7 @@ public class AppServicesTests {
         using var world = new World();
         string qcar = Path.Combine(Application.persistentDataPath, "QCAR");
         Engine.RegisterScene("Main", () => { });
-        Engine.RegisterScene("Obb", () => Make<DownloadObb>("Obb", ("_mainSceneName", "Main")));
+        Engine.RegisterScene("Obb", () => World.Make<DownloadObb>("Obb", ("_mainSceneName", "Main")));
         void Launch() { Engine.LoadFirstScene("Obb"); Engine.Frame(); }
 
         // Off Android the main scene loads at once, without the store.
@@ -312,7 +286,7 @@ public class AppServicesTests {
     // Runs DownloadObb's copy with nothing in streaming assets and returns the file names it wrote.
     private static string[] AllCopied() {
         Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "QCAR"));
-        var obb = Make<DownloadObb>("Dry");
+        var obb = World.Make<DownloadObb>("Dry");
         var copy = (IEnumerator)World.Call(obb, "CopyStreamingAssets");
         while (copy.MoveNext()) { }
         UnityEngine.Object.DestroyImmediate(obb.gameObject);

@@ -292,10 +292,7 @@ public class CookieMakerTests {
     [Fact]
     public void RestartClearsIcingAndStickersAndLeavingGoesToTheTownMap() {
         using var world = new World();
-        var app = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("CookieMaker", () => Host.MakeLoader(app));
-        Engine.LoadFirstScene("CookieMaker");
-        Engine.Frame();
+        World.StartApp();
         var scene = new Scene();
         Scene.Drag(new Vector2(300, 300), new Vector2(500, 320));
         scene.PickSticker();

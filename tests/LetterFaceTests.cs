@@ -11,15 +11,6 @@ using Xunit;
 public class LetterFaceTests {
     // the scene the tests build, as the game's scenes hold it
 
-    private static AppController StartApp(params string[] scenes) {
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(prefab); Host.MakeTransitionScene(); });
-        foreach (var s in scenes) Engine.RegisterScene(s, () => Host.MakeLoader(prefab));
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
-        return AppController.Instance;
-    }
 
     /// <summary>A screen-space canvas (world units are pixels) and an event system fed by the mouse.</summary>
     private static Transform MakeCanvas() {
@@ -150,7 +141,7 @@ public class LetterFaceTests {
     [Fact]
     public void WriteALetterDrawnWithAStickerThenSaveCapturesItOnceIntoTheProfileGalleryAndShowsTheSendScreen() {
         using var world = new World();
-        var app = StartApp();
+        var app = World.StartApp();
         app.Profiles.UseProfile(3);
         var canvas = MakeCanvas();
         var inks = MakeInks(new Material(Shader.Find("Pen")), new Material(Shader.Find("Eraser")));
@@ -225,7 +216,7 @@ public class LetterFaceTests {
     [Fact]
     public void SwipingTheLetterUpFliesItAwayLogsTheSendAndLoadsTheFirstTimeScene() {
         using var world = new World();
-        var app = StartApp("FirstLetter", "NextLetter");
+        var app = World.StartApp(World.Scene("FirstLetter"), World.Scene("NextLetter"));
         var letter = MakeSendLetter(MakeCanvas());
         Engine.Frame();
 
@@ -242,7 +233,7 @@ public class LetterFaceTests {
     [Fact]
     public void AShortDragSpringsBackAndASenderWithTheSnowflakeBadgeGoesToTheNextTimeScene() {
         using var world = new World();
-        var app = StartApp("FirstLetter", "NextLetter");
+        var app = World.StartApp(World.Scene("FirstLetter"), World.Scene("NextLetter"));
         app.Profiles.AddBadge(GalleryType.SnowFlakeMaker);
         var letter = MakeSendLetter(MakeCanvas());
         Engine.Frame();
@@ -303,7 +294,7 @@ public class LetterFaceTests {
     public void FaceMakerTakesAPhotoWithTheFrontCameraDrawsOnItAndSavesItOnce() {
         using var world = new World();
         WebCamTexture.FrameColor = Color.red;
-        var app = StartApp("FaceGallery");
+        var app = World.StartApp(World.Scene("FaceGallery"));
         var canvas = MakeCanvas();
         var eraser = new Material(Shader.Find("Eraser"));
         var background = new Material(Shader.Find("Background"));

@@ -10,14 +10,6 @@ using Xunit;
 
 /// <summary>The player-choice carousel, the grown-up gate, the parents' area, the gallery and the pinboard.</summary>
 public class ProfilesTests {
-    static ProfileDirectory StartApp() {
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => Host.MakeTransitionScene());
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
-        return AppController.Instance.Profiles;
-    }
 
     static void Goto(string scene) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); World.Frames(2); }
 
@@ -51,10 +43,6 @@ public class ProfilesTests {
         return c;
     }
 
-    static T Set<T>(T target, params object[] fields) {
-        for (int i = 0; i < fields.Length; i += 2) Host.SetField(target, (string)fields[i], fields[i + 1]);
-        return target;
-    }
 
     static GameObject Inactive(string name, Component parent = null) { var go = UI(name, parent); go.SetActive(false); return go; }
     static GameObject ButtonPrefab(string name) { var go = Inactive(name); go.AddComponent<Button>(); return Engine.AsPrefab(go); }
@@ -111,9 +99,9 @@ public class ProfilesTests {
         list.PlusButtonPrefab = ButtonPrefab("Plus");
         list.playButtonPrefab = ButtonPrefab("Play");
         var parallax = Inactive("Parallax", canvas.transform);
-        var scroller = Set(parallax.AddComponent<ParallaxScroller>(), "_targetRect", list.ContentRect);
+        var scroller = World.Set(parallax.AddComponent<ParallaxScroller>(), "_targetRect", list.ContentRect);
         parallax.SetActive(true);
-        Fill(Set(list, "_profileSelections", cards, "_scrollRect", scroll, "_parallaxScroller", scroller,
+        Fill(World.Set(list, "_profileSelections", cards, "_scrollRect", scroll, "_parallaxScroller", scroller,
             "_uiButtonHolder", Inactive("UIButtons", canvas.transform).AddComponent<SimpleShowHide>()));
         view.SetActive(true);
         return list;
@@ -124,12 +112,12 @@ public class ProfilesTests {
         var go = Inactive(name, parent);
         go.AddComponent<SimpleShowHide>();
         var g = go.AddComponent<T>();
-        return Fill(Set(g, "_cards", Enumerable.Range(0, 3).Select(i => (RectTransform)UI<RawImage>("Card", UI("Frame" + i, go.transform).transform).transform).ToArray(),
+        return Fill(World.Set(g, "_cards", Enumerable.Range(0, 3).Select(i => (RectTransform)UI<RawImage>("Card", UI("Frame" + i, go.transform).transform).transform).ToArray(),
             "_profileAnimators", new[] { UI<Animator>("Profile", go.transform) }, "_shareButton", (RectTransform)UI("Share", go.transform).transform));
     }
 
     static GalleryController MakeGalleryController() {
-        return Fill(Set(UI<GalleryController>("Pinboard"), "_gallery", MakeGallery<Gallery>("Gallery"), "_letterGallery", MakeGallery<LetterGallery>("Letters")));
+        return Fill(World.Set(UI<GalleryController>("Pinboard"), "_gallery", MakeGallery<Gallery>("Gallery"), "_letterGallery", MakeGallery<LetterGallery>("Letters")));
     }
 
     sealed class Parents {
@@ -184,7 +172,7 @@ public class ProfilesTests {
         p.Apply.onClick.AddListener(p.Edit.ApplyChanges);
         p.Edit.OnNameChange = Changed(p, carousel);
 
-        p.Delete = Fill(Set(deletePanel.gameObject.AddComponent<DeleteProfilePanel>(), "_activityFeed", f, "_panelAnimationController", p.Panels));
+        p.Delete = Fill(World.Set(deletePanel.gameObject.AddComponent<DeleteProfilePanel>(), "_activityFeed", f, "_panelAnimationController", p.Panels));
         p.Delete.OnDeleteProfile = Changed(p, carousel);
         root.gameObject.SetActive(true);
         return p;
@@ -201,7 +189,7 @@ public class ProfilesTests {
     [Fact]
     public void ChoosingAPlayerPlaysTheSnappedCardAndTheProfileButtonComesBack() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         var kitty = profiles.GetProfileInfo(2);
         kitty.ProfileState = ProfileInfo.ProfileStateType.PLAYED;
         kitty.Progress = 3;
@@ -250,7 +238,7 @@ public class ProfilesTests {
     [Fact]
     public void WithNoPlayerYetEveryCardLooksFreeAndThePlayButtonStartsTheCentredOne() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         ProfileListController list = null;
         Engine.RegisterScene("ProfileSelection", () => list = MakeCarousel());
         ProfileListController.SelectedProfile = 3;
@@ -304,7 +292,7 @@ public class ProfilesTests {
     [Fact]
     public void ParentsNameRenameAndDeleteProfilesAndCarouselAndGridFollow() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.UseProfile(2);
         profiles.GetCurrentProfile().ProfileState = ProfileInfo.ProfileStateType.PLAYED;
         var art = AddArt(profiles, GalleryType.CookieMaker, Color.red);
@@ -365,7 +353,7 @@ public class ProfilesTests {
     [Fact]
     public void ActivityFeedShowsATilePerActivityWithItsDateAndATileOpensTheArtwork() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.UseProfile(3);
         profiles.GetCurrentProfile().ProfileState = ProfileInfo.ProfileStateType.PLAYED;
         AddArt(profiles, GalleryType.CookieMaker, Color.red, "12/01/2016");
@@ -390,7 +378,7 @@ public class ProfilesTests {
     [Fact]
     public void GalleryPagesThroughTheArtworkSharesItAndClosesToThePinboard() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         AddArt(profiles, GalleryType.SnowFlakeMaker, Color.red);
         var middle = AddArt(profiles, GalleryType.SnowFlakeMaker, Color.green);
         var letter = AddArt(profiles, GalleryType.LetterWriter, Color.white);
@@ -447,7 +435,7 @@ public class ProfilesTests {
     [Fact]
     public void PinboardBadgesShineUntilSeenOpenTheirGalleryLightStarsAndVoiceTheNewBadge() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.AddBadge(GalleryType.SnowManStacker);
         profiles.GetCurrentProfile().SeenBadgeState[0] = 2;
         profiles.AddBadge(GalleryType.SledRacer);
@@ -455,7 +443,7 @@ public class ProfilesTests {
         var controller = MakeGalleryController();
         Badge MakeBadge(GalleryType type) {
             var go = Inactive(type.ToString());
-            var b = Fill(Set(go.AddComponent<Badge>(), "_galleryController", controller));
+            var b = Fill(World.Set(go.AddComponent<Badge>(), "_galleryController", controller));
             b.Gallery = type;
             go.SetActive(true);
             return b;
@@ -464,7 +452,7 @@ public class ProfilesTests {
         GameObject Shine(Badge b) => (GameObject)World.Get(b, "_shineAnimation");
         var pin = UI<PinboardButton>("PinboardButton");
         var stars = Enumerable.Range(0, 3).Select(i => UI<Image>("Star" + i, pin)).ToArray();
-        Set(pin, "_stars", stars, "_activeStarColor", Color.yellow, "_disabledStarColor", Color.grey);
+        World.Set(pin, "_stars", stars, "_activeStarColor", Color.yellow, "_disabledStarColor", Color.grey);
         var voice = MakeVoice();
         Engine.Frame();
 
@@ -489,7 +477,7 @@ public class ProfilesTests {
     [Fact]
     public void PinboardVoicePlaysTheFirstTimeClipUntilSomeBadgeHasBeenSeen() {
         using var world = new World();
-        StartApp().AddBadge(GalleryType.FaceMaker);
+        World.StartApp().Profiles.AddBadge(GalleryType.FaceMaker);
         var voice = MakeVoice();
         Engine.Run(1.1f);
         Assert.Equal("_firstTimeClip", voice.clip.name);
@@ -498,7 +486,7 @@ public class ProfilesTests {
     [Fact]
     public void SpecialBadgeFliesInWithItsVoiceAndTheNewestFacePhotoFadesIn() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         AddArt(profiles, GalleryType.FaceMaker, Color.red);
         AddArt(profiles, GalleryType.FaceMaker, Color.blue);
         AddArt(profiles, GalleryType.CookieMaker, Color.green);

@@ -9,15 +9,6 @@ using Xunit;
 public class SharedPartsTests {
     private static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false); }
 
-    private static T Make<T>(string name, params (string field, object value)[] fields) where T : Component {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        foreach (var f in fields) Host.SetField(c, f.field, f.value);
-        go.SetActive(true);
-        return c;
-    }
-
     private static Touch Finger(Vector2 at, TouchPhase phase) { return new Touch(0, at, phase); }
 
     [Fact]
@@ -68,8 +59,8 @@ public class SharedPartsTests {
     public void VoiceOverPlaysClipNReportsItsEndAndResetStopsIt() {
         using var world = new World();
         var clips = new[] { Clip("v0", 2f), Clip("v1", 1f) };
-        var voices = Make<VoiceOverManager>("VoiceOver", ("_voices", clips));
-        var treeVoice = Make<TreeVoice>("TreeVoice");
+        var voices = World.Make<VoiceOverManager>("VoiceOver", ("_voices", clips));
+        var treeVoice = World.Make<TreeVoice>("TreeVoice");
         voices.OnVoiceEnd.AddListener(treeVoice.OnEndVoice);
         var source = voices.GetComponent<AudioSource>();
         Engine.Frame();
@@ -126,7 +117,7 @@ public class SharedPartsTests {
     [Fact]
     public void BaseVoCallsBackAtTheClipsEndUnlessStopped() {
         using var world = new World();
-        var vo = Make<CallbackVO>("VO");
+        var vo = World.Make<CallbackVO>("VO");
         vo.gameObject.AddComponent<AudioSource>().playOnAwake = false;
         Engine.Frame();
 
@@ -183,7 +174,7 @@ public class SharedPartsTests {
     [Fact]
     public void ScoreWidgetsShowLivesScoreDigitsAndTheGameOverScreen() {
         using var world = new World();
-        var bar = Make<HealthBar>("HealthBar",
+        var bar = World.Make<HealthBar>("HealthBar",
             ("HealthImages", Enumerable.Range(0, 3).Select(i => new GameObject("Life" + i, typeof(Image)).GetComponent<Image>()).ToArray()),
             ("ScoreText", new GameObject("Score", typeof(Text)).GetComponent<Text>()));
         bar.UpdateHealth(2);
@@ -201,7 +192,7 @@ public class SharedPartsTests {
         Assert.Equal("7", Shown());
         Assert.Equal(new Vector2(40, 60), number.GetComponentInChildren<Image>().rectTransform.sizeDelta);
 
-        var screen = Make<GameOverScreen>("GameOver");
+        var screen = World.Make<GameOverScreen>("GameOver");
         screen.Hide();
         Assert.False(screen.gameObject.activeSelf);
         screen.Show(10);
@@ -234,21 +225,16 @@ public class SharedPartsTests {
     [Fact]
     public void SceneHelpersEnableByDelayFireStartPlayIntroThenLoopAndLeaveOnAnimatorExit() {
         using var world = new World();
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(prefab); Host.MakeTransitionScene(); });
-        Engine.RegisterScene("Next", () => Host.MakeLoader(prefab));
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
+        World.StartApp(World.Scene("Next"));
 
         var soon = new GameObject("Soon");
         var late = new GameObject("Late");
-        Make<ObjectEnabler>("Enabler", ("_objects", new[] {
+        World.Make<ObjectEnabler>("Enabler", ("_objects", new[] {
             new EnabledObject { _gameObject = soon, _delay = 0.5f }, new EnabledObject { _gameObject = late, _delay = 2f } }));
-        var gameOver = Make<GameOverScreen>("GameOver");
+        var gameOver = World.Make<GameOverScreen>("GameOver");
         var onStart = new UnityEvent();
         onStart.AddListener(gameOver.Hide);
-        Make<StartEvent>("StartEvent", ("_start", onStart));
+        World.Make<StartEvent>("StartEvent", ("_start", onStart));
         var music = new GameObject("Music");
         music.SetActive(false);
         var source = music.AddComponent<AudioSource>();

@@ -284,10 +284,7 @@ public class SledRacerTests {
     public void SledVoicePlaysItsPromptsOnTheWiredEventsAndMarksTheTutorialSeen() {
         using var world = new World();
         PlayerPrefs.SetInt("currentSelectedProfileID", 2);
-        var prefab = Host.MakeAppControllerPrefab(null);
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
+        World.StartApp();
         var s = Build();
         var tapTutorial = World.Object("TapTutorial");
         tapTutorial.SetActive(false);

@@ -137,10 +137,7 @@ public class SnowflakeTests {
     }
 
     private static (SnowMakerTutorial, AudioSource, AudioClip[], Image, Image) MakeTutorial() {
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("SnowMaker", () => Host.MakeLoader(prefab));
-        Engine.LoadFirstScene("SnowMaker");
-        Engine.Frame();
+        World.StartApp();
         var clips = Enumerable.Range(1, 3).Select(i => Clip("Voice" + i, 3)).ToArray();
         var voices = Make<VoiceOverManager>("VoiceOver", v => Host.SetField(v, "_voices", clips));
         var hand = MakeImage("Hand");

@@ -65,12 +65,7 @@ public class SnowmanStackerTests {
         SnowmanStackerCamera.OnCameraResetted = null;
         PauseController.IsPaused = false;
 
-        var app = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(app));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(app); Host.MakeTransitionScene(); });
-        Engine.RegisterScene("TownMap", () => Host.MakeLoader(app));
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
+        World.StartApp(World.Scene("TownMap"));
         AppController.Instance.Profiles.UseProfile(profile);
         before?.Invoke(AppController.Instance.Profiles.GetCurrentProfile());
 

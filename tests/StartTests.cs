@@ -7,15 +7,7 @@ using Xunit;
 
 /// <summary>The program's start: app controller, scene changes, profile store and music.</summary>
 public class StartTests {
-    private static AppController Start(AppSettings settings = null) {
-        var prefab = Host.MakeAppControllerPrefab(settings);
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(prefab); Host.MakeTransitionScene(); });
-        Engine.RegisterScene("Next", () => Host.MakeLoader(prefab));
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
-        return AppController.Instance;
-    }
+    private static AppController Start(AppSettings settings = null) { return World.StartApp(settings, World.Scene("Next")); }
 
     [Fact]
     public void StartMakesOneAppControllerThatLoadsTheSavedStateAndOutlivesSceneLoads() {

@@ -26,20 +26,7 @@ public class TownTreeTests {
         return go.AddComponent<T>();
     }
 
-    /// <summary>Sets serialised fields, given as name, value pairs.</summary>
-    private static T Set<T>(T target, params object[] pairs) {
-        for (int i = 0; i < pairs.Length; i += 2) Host.SetField(target, (string)pairs[i], pairs[i + 1]);
-        return target;
-    }
 
-    private static ProfileDirectory StartApp() {
-        var prefab = Host.MakeAppControllerPrefab();
-        Engine.RegisterScene("Start", () => Host.MakeLoader(prefab));
-        Engine.RegisterScene("Transition", () => { Host.MakeLoader(prefab); Host.MakeTransitionScene(); });
-        Engine.LoadFirstScene("Start");
-        Engine.Frame();
-        return AppController.Instance.Profiles;
-    }
 
     /// <summary>One frame with these touches, then none.</summary>
     private static void Touch(params Touch[] touches) {
@@ -78,7 +65,7 @@ public class TownTreeTests {
         t.Camera.orthographic = true;
         t.Camera.orthographicSize = 7f;
         t.Cam = camGo.AddComponent<TownCamera>();
-        Set(t.Cam, "_cameraBounds", new Vector2(60f, 30f), "_inputMask", (LayerMask)(-1));
+        World.Set(t.Cam, "_cameraBounds", new Vector2(60f, 30f), "_inputMask", (LayerMask)(-1));
         camGo.SetActive(true);
 
         t.Games = Steps.Select((type, i) => {
@@ -88,7 +75,7 @@ public class TownTreeTests {
             go.AddComponent<AudioSource>();
             var hint = World.Object("Hint", go.transform);
             World.Object("Pen", hint.transform).AddComponent<SpriteRenderer>();
-            return Set(go.AddComponent<TownGame>(), "_activeParticles", hint, "_completeParticles", World.Object("Done", go.transform),
+            return World.Set(go.AddComponent<TownGame>(), "_activeParticles", hint, "_completeParticles", World.Object("Done", go.transform),
                 "_activeImages", new[] { World.Object("Lit", go.transform).AddComponent<SpriteRenderer>() },
                 "_sceneToLoad", "Anim_" + type + "_Intro", "_voClip", Clip(type + "Vo", 2f), "_timeToPlayVo", 3f, "_gameType", type);
         }).ToArray();
@@ -106,14 +93,14 @@ public class TownTreeTests {
         t.NewBadgeIcon = World.Object("NewBadge", canvas.transform);
         var gaf = World.Object("Gaf", badgeGo.transform).AddComponent<GAFBakedMovieClip>();
         gaf.PlayOnStart = false;
-        Set(t.Badge, "_newBadgeIcon", t.NewBadgeIcon, "_gafAnimation", gaf);
+        World.Set(t.Badge, "_newBadgeIcon", t.NewBadgeIcon, "_gafAnimation", gaf);
         badgeGo.SetActive(true);
         t.Book = Special("Book", canvas.transform);
         t.Ar = Special("AR", canvas.transform);
         t.Pinboard = Ui<Button>("Pinboard", canvas.transform).gameObject;
 
         var mapGo = Inactive("TownMap");
-        Set(mapGo.AddComponent<TownMap>(), "_camera", t.Cam, "_games", t.Games, "_townBadge", t.Badge, "_pinboardButton", t.Pinboard.GetComponent<Button>(), "_bookBadge", t.Book,
+        World.Set(mapGo.AddComponent<TownMap>(), "_camera", t.Cam, "_games", t.Games, "_townBadge", t.Badge, "_pinboardButton", t.Pinboard.GetComponent<Button>(), "_bookBadge", t.Book,
             "_arBadge", t.Ar, "_firstTimeClip", Clip("FirstTime", 30f), "_finishedClip", Clip("Finished", 30f),
             "_normalClip", Clip("Normal", 30f), "_mainClip", Clip("Main", 30f));
         mapGo.SetActive(true);
@@ -126,7 +113,7 @@ public class TownTreeTests {
     [Fact]
     public void TownMapShowsProgressPansAndZoomsWithinBoundsAndATapLoadsTheGame() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.SetProgress(2);
         profiles.AddBadge(GalleryType.LetterWriter);
         PlayerProgress.HasSeenNewProgress();
@@ -179,7 +166,7 @@ public class TownTreeTests {
     [Fact]
     public void NewProgressFadesInTheBuildingFliesToTheNextAndPinsTheNewBadge() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.UnlockGame();
         profiles.SetProgress(1);
         PlayerProgress.HasSeenNewProgress();
@@ -227,7 +214,7 @@ public class TownTreeTests {
     [Fact]
     public void TheARStepShowsTheARBadgeAndTheSledBadgePlaysTheFinishedMusic() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.SetProgress(3);
         PlayerProgress.HasSeenNewProgress();
         PlayerProgress.CompleteProgress(GalleryType.SledRacer);
@@ -247,7 +234,7 @@ public class TownTreeTests {
     [Fact]
     public void TownClockShowsTheTimeAndEndParticlesRunFromProgressSeven() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         var clock = new GameObject("Clock").AddComponent<TownClock>();
         clock.hours = World.Object("Hours", clock.transform).transform;
         clock.minutes = World.Object("Minutes", clock.transform).transform;
@@ -329,12 +316,12 @@ public class TownTreeTests {
         typeof(TreePiece).GetField("_countInitGlobal", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         Random.InitState(14);
         var t = new Tree();
-        t.Settings = Set(new GameObject("GameSettings").AddComponent<GameSettings>(), "InitCountLives", 2, "CameraInitSpeed", 1f,
+        t.Settings = World.Set(new GameObject("GameSettings").AddComponent<GameSettings>(), "InitCountLives", 2, "CameraInitSpeed", 1f,
             "CameraSpeedInscrease", 0.5f, "IncreaseEveryNumTap", 2, "ProbabilityGetBadPercent", 0, "ScoreForTap", 10);
         var sfx = new GameObject("SFX").AddComponent<SFXManager>();
         sfx.SoundEffectEvents = new[] { new SFX { EventClips = new[] { Clip("Drop") }, CurrentEventSource = t.Drop = sfx.gameObject.AddComponent<AudioSource>() } };
         var voice = new GameObject("VoiceOver").AddComponent<VoiceOverManager>();
-        Set(voice, "_voices", new[] { Clip("Tap the tree", 0.4f), Clip("Keep going", 0.4f) });
+        World.Set(voice, "_voices", new[] { Clip("Tap the tree", 0.4f), Clip("Keep going", 0.4f) });
         t.Voice = voice.GetComponent<AudioSource>();
         voice.OnVoiceEnd.AddListener(new GameObject("TreeVoice").AddComponent<TreeVoice>().OnEndVoice);
 
@@ -356,22 +343,22 @@ public class TownTreeTests {
         Engine.AsPrefab(spot);
         var pieceGo = Inactive("Piece");
         pieceGo.AddComponent<SpriteRenderer>().sprite = Spr(600, 100);
-        var piece = Set(pieceGo.AddComponent<TreePiece>(), "DecorationPlacePrefab", spot, "DecorationCntInit", 3, "DecorationCntMax", 3,
+        var piece = World.Set(pieceGo.AddComponent<TreePiece>(), "DecorationPlacePrefab", spot, "DecorationCntInit", 3, "DecorationCntMax", 3,
             "YDispersion", 0.2f, "XDispersionPercent", 0.1f);
         Engine.AsPrefab(pieceGo);
         GameObject Prefab(string name, System.Type type) { var go = Inactive(name); go.AddComponent(type); return Engine.AsPrefab(go); }
 
         t.Hint = World.Object("TutorialHint");
-        t.Generator = Set(new GameObject("Tree").AddComponent<TreeGenerator>(), "TreePiecePrefab", new[] { piece },
+        t.Generator = World.Set(new GameObject("Tree").AddComponent<TreeGenerator>(), "TreePiecePrefab", new[] { piece },
             "TrunkPrefab", Prefab("Trunk", typeof(SpriteRenderer)), "TutorialPrefab", Prefab("Pointer", typeof(Animator)),
             "PiecePerScreen", 5, "InitSize", 2f, "DecreaseRate", 0.05f, "ShiftY", 2f, "ParentForDecorations", World.Object("Spots").transform,
-            "TreeTutorial", Set(new GameObject("Tutorial").AddComponent<TreeTutorial>(), "_tutorial", t.Hint));
+            "TreeTutorial", World.Set(new GameObject("Tutorial").AddComponent<TreeTutorial>(), "_tutorial", t.Hint));
 
         var decorations = new GameObject("Decorations").AddComponent<Decoration>();
         t.Ornaments = World.Object("Ornaments").transform;
-        Set(decorations, "_decorationPrefab", Prefab("Ornament", typeof(SpriteRenderer)), "_tree", t.Ornaments);
+        World.Set(decorations, "_decorationPrefab", Prefab("Ornament", typeof(SpriteRenderer)), "_tree", t.Ornaments);
         var fxGo = Inactive("TreeFx");
-        var fx = Set(fxGo.AddComponent<TreeFx>(), "_fxPrefab", Prefab("Sparkles", typeof(ParticleSystem)), "_startPoolSize", 2);
+        var fx = World.Set(fxGo.AddComponent<TreeFx>(), "_fxPrefab", Prefab("Sparkles", typeof(ParticleSystem)), "_startPoolSize", 2);
         fxGo.SetActive(true);
         t.FxPool = fxGo.transform;
 
@@ -384,10 +371,10 @@ public class TownTreeTests {
         var shotGo = Inactive("ScreenShot");
         var photo = new GameObject("PhotoCamera").AddComponent<Camera>();
         photo.enabled = false;
-        var shot = Set(shotGo.AddComponent<SaveCreation>(), "_photoCamera", photo, "_galleryType", GalleryType.TreeFinale);
+        var shot = World.Set(shotGo.AddComponent<SaveCreation>(), "_photoCamera", photo, "_galleryType", GalleryType.TreeFinale);
         shotGo.SetActive(true);
 
-        t.Manager = Set(new GameObject("TreeFinaleManager").AddComponent<TreeFinaleManager>(), "HealthBar", t.Health,
+        t.Manager = World.Set(new GameObject("TreeFinaleManager").AddComponent<TreeFinaleManager>(), "HealthBar", t.Health,
             "GameSettings", t.Settings, "Camera", t.Cam, "TreeGenerator", t.Generator, "Decorations", decorations, "GameOverScreen", over,
             "TreeFX", fx, "EndScreenScore", Number("EndScore", t.GameOver.transform), "ScreenshotScore", Number("ShotScore", canvas), "ScreenShot", shot);
         t.GameOver.SetActive(false);
@@ -397,7 +384,7 @@ public class TownTreeTests {
     [Fact]
     public void TreeFinaleDecoratesScoresSpeedsUpLosesLivesAndSavesTheBestScore() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         var t = OpenTree();
         Engine.Frame();
 
@@ -477,7 +464,7 @@ public class TownTreeTests {
     [Fact]
     public void AGameOverThatOnlyTiesTheRecordKeepsItWithoutAScreenshot() {
         using var world = new World();
-        var profiles = StartApp();
+        var profiles = World.StartApp().Profiles;
         profiles.GetCurrentProfile().HighscoreTree = 10;
         var t = OpenTree();
         Engine.Frame();

@@ -4,22 +4,19 @@ using UnityEngine;
 using UnityEngine.UI;
 using Vuforia;
 using Xunit;
-using static AppServicesTests;
 
 /// <summary>Unlocking by scanning the product, the end of the intro, and the animated scene transitions.</summary>
 public class UnlockTests {
-    private static (string, System.Action) Scene(string name, System.Action build = null) { return (name, build); }
-
     private const string Success = "UnlockWishWriterSuccess";   // the scene UnlockWishWriter loads
 
     private static (string, System.Action) SuccessScene() {
-        return Scene(Success, () => new GameObject("Success").AddComponent<SuccesUnlockWriter>());
+        return World.Scene(Success, () => new GameObject("Success").AddComponent<SuccesUnlockWriter>());
     }
 
     [Fact]
     public void ScanningTheProductUnlocksTheGameOnlyWithATargetInView() {
         using var world = new World();
-        var app = StartApp(Scene("Scan"), SuccessScene());
+        var app = World.StartApp(World.Scene("Scan"), SuccessScene());
         app.LoadScene("Scan");
         World.Frames(10);
 
@@ -29,7 +26,7 @@ public class UnlockTests {
         arCamera.SetActive(true);
         var animator = new GameObject("Brushes").AddComponent<Animator>();
         var particles = new GameObject("Sparkles").AddComponent<ParticleSystem>();
-        var unlockAnimation = Make<UnlockAnimationController>("UnlockAnimation", ("_animator", animator), ("_particleSystem", particles));
+        var unlockAnimation = World.Make<UnlockAnimationController>("UnlockAnimation", ("_animator", animator), ("_particleSystem", particles));
         var initializing = new GameObject("Initializing");
         var searching = new GameObject("Searching");
         var scanGo = new GameObject("Scanner", typeof(AudioSource));
@@ -77,14 +74,14 @@ public class UnlockTests {
         Assert.Single(app.Analytics.Events, e => e.StartsWith("UnlockApp/"));
 
         world.Restart();
-        Assert.True(StartApp().Profiles.IsGameUnlocked());
+        Assert.True(World.StartApp().Profiles.IsGameUnlocked());
     }
 
     [Fact]
     public void CancelScanLeavesForTheLockedOrTheUnlockedScene() {
         using var world = new World();
-        var app = StartApp(Scene("Locked"), Scene("Unlocked"));
-        CancelScan Cancel() { return Make<CancelScan>("Cancel", ("_appLockedScene", "Locked"), ("_appUnlockedScene", "Unlocked")); }
+        var app = World.StartApp(World.Scene("Locked"), World.Scene("Unlocked"));
+        CancelScan Cancel() { return World.Make<CancelScan>("Cancel", ("_appLockedScene", "Locked"), ("_appUnlockedScene", "Unlocked")); }
 
         Cancel().OnCancelClick();
         World.Frames(10);
@@ -99,14 +96,14 @@ public class UnlockTests {
     [Fact]
     public void EndOfTheIntroCompletesTheTourAndUnlocksTheProfileList() {
         using var world = new World();
-        var app = StartApp(Scene("IntroEnd", () => new GameObject("Unlock").AddComponent<UnlockPlayer>()), Scene("TownMap"));
+        var app = World.StartApp(World.Scene("IntroEnd", () => new GameObject("Unlock").AddComponent<UnlockPlayer>()), World.Scene("TownMap"));
         app.Profiles.UseProfile(1);
         app.LoadScene("IntroEnd");
         World.Frames(10);
         Assert.Equal(ProfileState.TourComplete, app.Profiles.GetCurrentProfile().ProfileState);
 
         world.Restart();
-        app = StartApp(Scene("TownMap"));
+        app = World.StartApp(World.Scene("TownMap"));
         Assert.Equal(ProfileInfo.ProfileStateType.PLAYED, app.Profiles.GetProfileInfo(1).ProfileState);
 
         // The profile list (its carousel only, no cards) under the animator that plays its entrance.
@@ -141,8 +138,8 @@ public class UnlockTests {
     public void AnimatedTransitionsLoadTheirSceneOnlyOnceTheAnimationHasStopped() {
         using var world = new World();
         GAFBakedMovieClip gaf = null;
-        var app = StartApp(
-            Scene("Film", () => {
+        var app = World.StartApp(
+            World.Scene("Film", () => {
                 var go = new GameObject("Film");
                 go.SetActive(false);
                 var anim = go.AddComponent<Animation>();
@@ -152,7 +149,7 @@ public class UnlockTests {
                 Host.SetField(t, "_sceneToLoad", "Cartoon");
                 go.SetActive(true);
             }),
-            Scene("Cartoon", () => {
+            World.Scene("Cartoon", () => {
                 var go = new GameObject("Cartoon");
                 go.SetActive(false);
                 gaf = go.AddComponent<GAFBakedMovieClip>();
@@ -160,7 +157,7 @@ public class UnlockTests {
                 Host.SetField(go.AddComponent<GafTransition>(), "_sceneToLoad", "TownMap");
                 go.SetActive(true);
             }),
-            Scene("TownMap"));
+            World.Scene("TownMap"));
 
         app.LoadScene("Film");
         for (int i = 0; i < 20 && Application.loadedLevelName != "Film"; i++) Engine.Frame();
@@ -182,7 +179,7 @@ public class UnlockTests {
     [Fact]
     public void EndPenShowsAPenOnlyFromProgressSeven() {
         using var world = new World();
-        var app = StartApp();
+        var app = World.StartApp();
         EndPen Pens() {
             var go = new GameObject("EndPen");
             go.SetActive(false);
