@@ -6,7 +6,7 @@ using UnityEngine.Events;
 /// Records the sled track. While ReadyToDraw is set, the finger's stroke is recorded (InkManager
 /// draws it with the snowSlide ink the racer picks) and an edge collider follows its points, so
 /// the sled can ride on it. Lifting the finger after a track of at least two points raises
-/// OnDrawFinish.
+/// OnDrawFinish; a shorter one is dropped.
 /// </summary>
 public class SledLineRecorder : LineRecorder
 {
@@ -60,10 +60,13 @@ public class SledLineRecorder : LineRecorder
         {
             OnDrawStart.Invoke();
         }
-        else if (wasDrawing && !_previousDown && _trackPoints.Count >= 2)
+        else if (wasDrawing && !_previousDown)
         {
-            // A tap leaves a single point, which is no track: the player may draw again.
-            OnDrawFinish.Invoke();
+            // A tap leaves a single point, which is no track: it is dropped, so the player may draw again.
+            if (_trackPoints.Count >= 2)
+                OnDrawFinish.Invoke();
+            else
+                Reset();
         }
     }
 

@@ -111,9 +111,9 @@ public class SledRacerTests {
         Engine.Frame();
     }
 
-    static void Tap() {
-        Engine.SetMouse(new Vector3(500, 100, 0), true); Engine.Frame();
-        Engine.SetMouse(new Vector3(500, 100, 0), false); Engine.Frame();
+    static void Tap(float x = 500, float y = 100) {
+        Engine.SetMouse(new Vector3(x, y, 0), true); Engine.Frame();
+        Engine.SetMouse(new Vector3(x, y, 0), false); Engine.Frame();
     }
 
     static void Enter(Component trigger, Collider2D other) { trigger.gameObject.SendMessage("OnTriggerEnter2D", other); }
@@ -156,6 +156,21 @@ public class SledRacerTests {
         var cam = s.Cam.transform.position;
         Assert.True(cam.x > 0f && cam.x < SledSpawn.x && cam.y > 0f && cam.y < SledSpawn.y);
         Assert.Equal(-10f, cam.z);
+    }
+
+    [Fact]
+    public void TapsBeforeTheStrokeLeaveNoTrackSoTheStrokeAloneIsTheTrack() {
+        using var world = new World();
+        var s = Build();
+
+        Tap(300, 400); Tap(700, 200);
+
+        Assert.True(s.Recorder.ReadyToDraw);
+        Assert.False(s.Track.enabled);
+        Draw();
+        Assert.False(s.Recorder.ReadyToDraw);
+        Assert.Equal(100f / 1024f * 32f, s.Track.points[0].x, 3);
+        Assert.Equal(600f / 768f * 24f, s.Track.points[0].y, 3);
     }
 
     [Fact]
