@@ -720,17 +720,9 @@ public class SnowmanStacker : AGame
       cam.BackToOriginalPos();
       cam.ssBg.Reverse();
       cam.ssBg.BlockUpdate = true;
-      // A new handler is added at each game end, so after several games OnDone calls several
-      // handlers unless Init clears them.
-      endgameAni.OnDone += () =>
-      {
-        cam.ssBg.Reset();
-        ActivateEndPopup(true);
-        cam.snow.SetActive(true);
-        // The screenshot waits 0.65 s after the popup opens, presumably so it includes the popup.
-        if (_flagForScreenshot)
-          Invoke("TakeScreenshot", 0.65f);
-      };
+      // Removed first, so the handler runs once however many games were played.
+      endgameAni.OnDone -= OnEndgameAnimationDone;
+      endgameAni.OnDone += OnEndgameAnimationDone;
       endgameAni.Init(stackCounter, this, lastSnowballSize);
     }
     else
@@ -742,6 +734,16 @@ public class SnowmanStacker : AGame
     {
       _towerTumbleSound.Stop();
     }
+  }
+
+  void OnEndgameAnimationDone()
+  {
+    cam.ssBg.Reset();
+    ActivateEndPopup(true);
+    cam.snow.SetActive(true);
+    // The screenshot waits 0.65 s after the popup opens, presumably so it includes the popup.
+    if (_flagForScreenshot)
+      Invoke("TakeScreenshot", 0.65f);
   }
 
   void TakeScreenshot()

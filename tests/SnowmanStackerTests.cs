@@ -379,10 +379,24 @@ public class SnowmanStackerTests {
         Assert.Equal(0, sc.Stacker.FeetCounter.Value);
         Assert.Equal(2f, sc.Camera.transform.position.y, 3);
 
+        // The next game's new best is photographed once.
+        Engine.Run(4.1f);
+        Fall(sc, sc.Balls[0].gameObject);
+        var c1 = Drop(sc, 0f, 2f);
+        Land(c1, sc.Balls[0].gameObject);
+        var c2 = Drop(sc, 0f, 3.5f);
+        Land(c2, c1);
+        var c3 = Drop(sc, 0f, 5f);
+        Land(c3, c2);
+        Hit(Drop(sc, 1.5f, 6.5f), c3);
+        Engine.Run(1f);
+        Assert.Equal(5, profile.HighscoreStacker2);
+        Assert.Equal(2, Shots(GalleryType.SnowmanStacker2));
+
         sc.Stacker.OnButtonPressedMainMenu();
         Engine.Run(1f);
         Assert.Equal("TownMap", Application.loadedLevelName);
-        Assert.Equal(4, AppController.Instance.Profiles.GetCurrentProfile().HighscoreStacker2);
+        Assert.Equal(5, AppController.Instance.Profiles.GetCurrentProfile().HighscoreStacker2);
     }
 
     [Fact]
