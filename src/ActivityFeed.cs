@@ -80,7 +80,7 @@ public class ActivityFeed : MonoBehaviour
             tile.SetParent(Content, false);
 
             //create good looking tiles
-            tile.GetComponent<ParentBadge>().SetBadge(f, AnimationController, f.Type == GalleryType.PentPalGallery ? GalleryLetter : Gallery, CurrentId);
+            tile.GetComponent<ParentBadge>().SetBadge(f, AnimationController, f.Type == GalleryType.LetterWriter ? GalleryLetter : Gallery, CurrentId);
         }
     }
 

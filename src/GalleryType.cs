@@ -17,6 +17,5 @@ public enum GalleryType {
     SledRacer2,
     TreeFinale,
     GoodKidhandbook,
-    FaceMaker,
-    PentPalGallery
+    FaceMaker
 }

@@ -359,20 +359,26 @@ public class ProfilesTests {
         AddArt(profiles, GalleryType.CookieMaker, Color.red, "12/01/2016");
         AddArt(profiles, GalleryType.SnowFlakeMaker, Color.green, "12/02/2016");
         AddArt(profiles, GalleryType.CookieMaker, Color.blue, "12/03/2016");
+        AddArt(profiles, GalleryType.LetterWriter, Color.white, "12/04/2016");
         profiles.UseProfile(1);
         var parents = MakeParentsArea(null);
         Engine.Frame();
 
         Click(parents.Tiles[2].ProfileButton);
         var tiles = parents.Feed.Content.GetComponentsInChildren<ParentBadge>();
-        Assert.Equal(new[] { "Cookie Maker 12/03/2016", "Snowflake Maker 12/02/2016" }, tiles.Select(t => t.HeaderText.text + " " + t.DateText.text));
+        Assert.Equal(new[] { "Letter Writer 12/04/2016", "Cookie Maker 12/03/2016", "Snowflake Maker 12/02/2016" }, tiles.Select(t => t.HeaderText.text + " " + t.DateText.text));
         Assert.Equal("COOKIE", parents.Feed.BrushName.text);
 
-        Click(tiles[0].BadgeImage);
+        Click(tiles[1].BadgeImage);
         World.Frames(2);
         var gallery = parents.Feed.Gallery;
         Assert.True(gallery.gameObject.activeSelf);
         Assert.Equal(new[] { Color.blue, Color.red }, new[] { Shown(gallery, 0), Shown(gallery, 1) });
+
+        // The letter tile opens the letter gallery.
+        Click(tiles[0].BadgeImage);
+        World.Frames(2);
+        Assert.True(parents.Feed.GalleryLetter.gameObject.activeSelf);
     }
 
     [Fact]
