@@ -421,6 +421,8 @@ public class TownTreeTests {
 
         // A bad spot hides its glow and costs a life when tapped.
         var bad = t.Spots.First();
+        var look = bad.GetComponent<SpriteRenderer>().sprite;
+        var scale = bad.transform.localScale;
         t.MakeBad(bad);
         Assert.False(bad.transform.GetChild(0).gameObject.activeSelf);
         Assert.False(bad.transform.GetChild(0).GetChild(0).gameObject.activeSelf);
@@ -428,6 +430,13 @@ public class TownTreeTests {
         Assert.Equal("20", t.Health.ScoreText.text);
         Assert.False(t.Health.HealthImages[1].gameObject.activeSelf);
         Assert.True(t.Health.HealthImages[0].gameObject.activeSelf);
+
+        // Shown again with a good roll, the spot looks as it did before its bad roll.
+        bad.SetActive(false);
+        bad.SetActive(true);
+        Assert.Same(look, bad.GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(scale, bad.transform.localScale);
+        Assert.True(bad.transform.GetChild(0).GetChild(0).gameObject.activeInHierarchy);
 
         // A good spot left to pass below the screen takes the last life; the tree keeps recycling.
         for (int i = 0; i < 1200 && !t.GameOver.activeSelf; i++) Engine.Frame();
