@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,21 +34,14 @@ public class DrawToTexture : MonoBehaviour
         {
             return;
         }
-        try
+        Color[] pixels = tex.GetPixels();
+        _brushAlpha = new float[pixels.Length];
+        for (int i = 0; i < pixels.Length; i++)
         {
-            Color[] pixels = tex.GetPixels();
-            _brushAlpha = new float[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                _brushAlpha[i] = pixels[i].a;
-            }
-            _brushWidth = tex.width;
-            _brushHeight = tex.height;
+            _brushAlpha[i] = pixels[i].a;
         }
-        catch (Exception)
-        {
-            _brushAlpha = null;
-        }
+        _brushWidth = tex.width;
+        _brushHeight = tex.height;
     }
 
     void Update()

@@ -15,10 +15,6 @@ public class InkBase : MonoBehaviour {
     /// </summary>
     public int Ink { get; private set; }
 
-    public bool Finished { get { return _finished; } }
-
-    public Mesh Mesh { get { return _lineMesh == null ? null : _lineMesh.GetMesh(); } }
-
     public void Init(int ink, LineMeshBase lineMesh, Material material) {
         Ink = ink;
         _lineMesh = lineMesh;

@@ -98,11 +98,6 @@ public class InkManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The index of the current ink in the list, -1 while nothing is drawn.
-    /// </summary>
-    public int InkIndex { get { return _inkIndex; } }
-
     void Awake()
     {
         Instance = this;

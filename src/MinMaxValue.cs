@@ -10,16 +10,6 @@ public class MinMaxValue
     public float Min;
     public float Max;
 
-    public MinMaxValue()
-    {
-    }
-
-    public MinMaxValue(float min, float max)
-    {
-        Min = min;
-        Max = max;
-    }
-
     public float RandomValue()
     {
         return UnityEngine.Random.Range(Min, Max);

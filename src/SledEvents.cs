@@ -29,14 +29,8 @@ public class SledEvents
 
     private readonly Dictionary<Type, List<Listener>> _listeners = new Dictionary<Type, List<Listener>>();
 
-    /// <summary>
-    /// Adding the same handler twice keeps one registration, so it still runs once per event.
-    /// </summary>
     public void AddListener<T>(Action<T> listener) where T : SledEvent
     {
-        if (listener == null)
-            return;
-
         List<Listener> list;
         if (!_listeners.TryGetValue(typeof(T), out list))
         {
@@ -44,17 +38,11 @@ public class SledEvents
             _listeners[typeof(T)] = list;
         }
 
-        if (list.Exists(l => l.Handler.Equals(listener)))
-            return;
-
         list.Add(new Listener { Handler = listener, Call = e => listener((T)e) });
     }
 
     public void RemoveListener<T>(Action<T> listener) where T : SledEvent
     {
-        if (listener == null)
-            return;
-
         List<Listener> list;
         if (_listeners.TryGetValue(typeof(T), out list))
             list.RemoveAll(l => l.Handler.Equals(listener));
@@ -66,9 +54,6 @@ public class SledEvents
     /// </summary>
     public void Raise(SledEvent e)
     {
-        if (e == null)
-            return;
-
         List<Listener> list;
         if (!_listeners.TryGetValue(e.GetType(), out list))
             return;

@@ -218,7 +218,7 @@ public class CookieMakerTests {
         Assert.Equal((Color32)Color.blue, (Color32)scene.Hover.GetComponentInChildren<Image>().color);
         Scene.Drag(new Vector2(300, 300), new Vector2(500, 320));
         var stroke = Assert.Single(scene.Strokes);
-        var mesh = stroke.Mesh;
+        var mesh = stroke.GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal((Color32)Color.blue, mesh.colors32[0]);
         Assert.Equal(0.4f, mesh.uv2.Max(n => n.magnitude), 4);
 

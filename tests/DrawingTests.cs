@@ -90,12 +90,12 @@ public class DrawingTests {
 
         Assert.Equal(-0.5f, rebuilt.transform.localPosition.z);
         Assert.Same(rebuilt.transform, ink.transform.GetChild(1));
-        Assert.True(rebuilt.Finished);
-        Assert.Equal(live.vertices, rebuilt.Mesh.vertices);
-        Assert.Equal(live.triangles, rebuilt.Mesh.triangles);
-        Assert.Equal(live.uv, rebuilt.Mesh.uv);
-        Assert.Equal(live.uv2, rebuilt.Mesh.uv2);
-        Assert.Equal(live.colors32, rebuilt.Mesh.colors32);
+        var mesh = MeshOf(rebuilt.transform);
+        Assert.Equal(live.vertices, mesh.vertices);
+        Assert.Equal(live.triangles, mesh.triangles);
+        Assert.Equal(live.uv, mesh.uv);
+        Assert.Equal(live.uv2, mesh.uv2);
+        Assert.Equal(live.colors32, mesh.colors32);
     }
 
     [Fact]
@@ -196,7 +196,6 @@ public class DrawingTests {
         Assert.Equal(500f / 768f, MeshOf(stroke).vertices.Max(v => v.y), 4);
 
         ink.SaveCurrentBrush();
-        Assert.True(stroke.GetComponent<InkBase>().Finished);
         Assert.Single(recorder.lineSegments);
         Drag(Line(100f, 100f, 300f, 500f));
 

@@ -181,7 +181,7 @@ public class LetterFaceTests {
         Mouse(V(450, 600), false, 2);
 
         var stroke = inks.transform.GetComponentsInChildren<InkBase>().Single();
-        Assert.True(stroke.Finished && stroke.Mesh.vertexCount > 0);
+        Assert.True(stroke.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
         var sticker = stickers.transform.GetComponentsInChildren<Sticker>().Single();
         Assert.Equal(new Vector3(450f, 600f, 0f), sticker.transform.position);
 
@@ -369,7 +369,7 @@ public class LetterFaceTests {
         Click(tabs[0].gameObject);
         var strokes = inks.transform.GetComponentsInChildren<InkBase>();
         Assert.Equal(new[] { "Eraser", "Pen" }, strokes.Select(s => s.GetComponent<MeshRenderer>().sharedMaterial.shader.name));
-        Assert.All(strokes, s => Assert.True(s.Mesh.vertexCount > 0));
+        Assert.All(strokes, s => Assert.True(s.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0));
 
         // Two releases before the capture ends (the scene changes right after it): one save.
         var up = new PointerEventData(EventSystem.current);

@@ -368,7 +368,7 @@ public class SnowflakeTests {
         int firstTouches = 0;
         var maker = Make<FlakeMaker>("FlakeMaker", m => {
             Host.SetField(m, "_flakeManager", manager);
-            Host.SetField(m, "_spawnTime", new MinMaxValue(0.2f, 0.2f));
+            Host.SetField(m, "_spawnTime", new MinMaxValue { Min = 0.2f, Max = 0.2f });
             Host.SetField(m, "_particleSystem", sparkles);
             Host.SetField(m, "_staticFlakes", new[] { resting });
             Host.SetField(m, "_magicSound", sound);
