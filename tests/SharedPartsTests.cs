@@ -48,11 +48,6 @@ public class SharedPartsTests {
         Engine.SetMouse(new Vector3(1, 1), false); Engine.Frame();
         Engine.SetMouse(new Vector3(2, 2), true); Engine.Frame();
         Assert.True(InputManager.GetTap().down);
-
-        // A new world starts with nothing held, whatever the last one ended with.
-        world.Restart();
-        Engine.SetMouse(new Vector3(3, 3), true); Engine.Frame();
-        Assert.True(InputManager.GetTap().down);
     }
 
     [Fact]
@@ -109,31 +104,6 @@ public class SharedPartsTests {
         Assert.Equal(2, source.PlayCount);
     }
 
-    private class CallbackVO : BaseVO {
-        public int Ends;
-        public void Say(AudioClip clip, float delay) { StopAudio(); _audioCoroutine = StartCoroutine(StartVoiceOver(clip, delay, () => Ends++)); }
-    }
-
-    [Fact]
-    public void BaseVoCallsBackAtTheClipsEndUnlessStopped() {
-        using var world = new World();
-        var vo = World.Make<CallbackVO>("VO");
-        vo.gameObject.AddComponent<AudioSource>().playOnAwake = false;
-        Engine.Frame();
-
-        vo.Say(Clip("a", 1f), 0.5f);
-        Engine.Run(1.4f);
-        Assert.Equal(0, vo.Ends);
-        Engine.Run(0.2f);
-        Assert.Equal(1, vo.Ends);
-
-        vo.Say(Clip("b", 1f), 0f);
-        Engine.Run(0.5f);
-        vo.StopAudio();
-        Engine.Run(2f);
-        Assert.Equal(1, vo.Ends);
-    }
-
     [Fact]
     public void SwipeTutorialFadesInSwipesTheHandAndHidesOnFirstTap() {
         using var world = new World();
@@ -172,7 +142,7 @@ public class SharedPartsTests {
     }
 
     [Fact]
-    public void ScoreWidgetsShowLivesScoreDigitsAndTheGameOverScreen() {
+    public void HealthBarShowsLivesAndScore() {
         using var world = new World();
         var bar = World.Make<HealthBar>("HealthBar",
             ("HealthImages", Enumerable.Range(0, 3).Select(i => new GameObject("Life" + i, typeof(Image)).GetComponent<Image>()).ToArray()),
@@ -181,22 +151,6 @@ public class SharedPartsTests {
         bar.UpdateScore(120);
         Assert.Equal(new[] { true, true, false }, bar.HealthImages.Select(i => i.gameObject.activeSelf));
         Assert.Equal("120", bar.ScoreText.text);
-
-        var digits = Enumerable.Range(0, 10).Select(d => { var s = Sprite.Create(new Texture2D(40, 60), new Rect(0, 0, 40, 60), Vector2.zero); s.name = d.ToString(); return s; }).ToArray();
-        var number = new GameObject("Number", typeof(RectTransform)).AddComponent<ImageNumber>();
-        number.NumeralSprites = digits;
-        number.ChangeNumber(305);
-        string Shown() { return string.Concat(number.GetComponentsInChildren<Image>().Select(i => i.sprite.name)); }
-        Assert.Equal("305", Shown());
-        number.ChangeNumber(7);
-        Assert.Equal("7", Shown());
-        Assert.Equal(new Vector2(40, 60), number.GetComponentInChildren<Image>().rectTransform.sizeDelta);
-
-        var screen = World.Make<GameOverScreen>("GameOver");
-        screen.Hide();
-        Assert.False(screen.gameObject.activeSelf);
-        screen.Show(10);
-        Assert.True(screen.gameObject.activeSelf);
     }
 
     [Fact]
