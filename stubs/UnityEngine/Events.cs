@@ -13,9 +13,6 @@ namespace UnityEngine.Events {
     public abstract class UnityEventBase {
         internal readonly List<Delegate> Listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() { Listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
-
         protected void Fire(params object[] args) {
             foreach (var d in Listeners.ToArray()) {
                 if (d.Target is Object o && !o) continue;

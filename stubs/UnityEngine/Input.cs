@@ -49,20 +49,13 @@ namespace UnityEngine {
         public static int touchCount { get { return _touches.Length; } }
         public static Touch[] touches { get { return _touches.ToArray(); } }
         public static Touch GetTouch(int index) { return _touches[index]; }
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; }
         public static Vector3 mousePosition { get { return _mouse; } }
         public static DeviceOrientation deviceOrientation { get; set; }
-        public static bool anyKey { get { return _mouseHeld || _touches.Length > 0; } }
-        public static bool anyKeyDown { get { return (_mouseHeld && !_mouseWasHeld) || _keysDown.Count > 0; } }
 
         public static bool GetMouseButton(int button) { return button == 0 && _mouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _mouseHeld && !_mouseWasHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !_mouseHeld && _mouseWasHeld; }
         public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return _keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var v) ? v : 0f; }
     }
 }

@@ -83,8 +83,6 @@ namespace UnityEngine {
         internal readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal readonly List<Engine.InvokeEntry> Invokes = new List<Engine.InvokeEntry>();
 
-        public bool useGUILayout { get; set; }
-
         internal override void OnActivated() {
             if (!_awakeCalled) {
                 _awakeCalled = true;
@@ -153,8 +151,6 @@ namespace UnityEngine {
         }
         public void CancelInvoke() { Invokes.Clear(); }
         public void CancelInvoke(string methodName) { Invokes.RemoveAll(i => i.Method == methodName); }
-        public bool IsInvoking(string methodName) { return Invokes.Any(i => i.Method == methodName); }
-        public bool IsInvoking() { return Invokes.Count > 0; }
 
         public static void print(object message) { Debug.Log(message); }
     }

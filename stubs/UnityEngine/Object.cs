@@ -14,8 +14,6 @@ namespace UnityEngine {
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() { return _id; }
-
         public override string ToString() { return name; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) {

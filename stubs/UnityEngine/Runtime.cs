@@ -16,7 +16,6 @@ namespace UnityEngine {
         public static float timeSinceLevelLoad { get { return time - _levelStart; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get { return Engine.FrameCount; } }
         private static float _levelStart;
 
         internal static void Reset() {
@@ -42,10 +41,8 @@ namespace UnityEngine {
         /// <summary>Set by the host to run a platform's path (the stand-in starts as the Linux player).</summary>
         public static RuntimePlatform platform { get; set; }
         public static bool isEditor { get; set; }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; }
-        public static bool runInBackground { get; set; }
         /// <summary>Records of what the game asked: URLs opened, quits and screenshots.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static int QuitCount { get; private set; }
@@ -82,7 +79,6 @@ namespace UnityEngine {
         public bool isDone { get; private set; }
         public float progress { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         private readonly bool _sync;
         internal AsyncOperation(string scene, bool sync) { Scene = scene; _sync = sync; }
         internal AsyncOperation() { isDone = true; progress = 1f; }
@@ -123,12 +119,8 @@ namespace UnityEngine {
         public static string GetString(string key, string defaultValue = "") {
             return _values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         }
-        public static bool HasKey(string key) { return _values.ContainsKey(key); }
-        public static void DeleteKey(string key) { _values.Remove(key); Save(); }
         public static void DeleteAll() { _values.Clear(); Save(); }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug {
         public static void Log(object message) { Engine.Write("Log: " + message); }
@@ -136,15 +128,12 @@ namespace UnityEngine {
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Engine.Write("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Engine.Write("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.Write("Exception: " + exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
         public static void Assert(bool condition) { }
-        public static bool isDebugBuild { get { return false; } }
     }
 
     public static class Resources {
@@ -161,14 +150,7 @@ namespace UnityEngine {
         public static int height { get; set; } = 768;
         public static float dpi { get; set; } = 160f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static int sleepTimeout { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class QualitySettings {
         public static int vSyncCount { get; set; }
@@ -176,15 +158,9 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.SceneManagement {
-    public struct Scene {
-        public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
-        public int buildIndex { get { return 0; } }
-    }
     public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager {
-        public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode) {
             Engine.PendingLoad = new AsyncOperation(name, true);

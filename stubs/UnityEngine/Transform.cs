@@ -67,7 +67,6 @@ namespace UnityEngine {
         }
         public Transform FindChild(string n) { return Find(n); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.FindIndex(c => ReferenceEquals(c, this)); }
         public void SetSiblingIndex(int index) {
             if (_parent == null) return;
             _parent.Children.RemoveAll(c => ReferenceEquals(c, this));
@@ -75,7 +74,6 @@ namespace UnityEngine {
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (var c in Children.ToList()) c.SetParent(null, true); }
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
@@ -108,7 +106,6 @@ namespace UnityEngine {
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
         public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
         public Matrix4x4 localToWorldMatrix {
@@ -117,7 +114,6 @@ namespace UnityEngine {
                 return _parent == null ? m : _parent.localToWorldMatrix * m;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public void Translate(Vector3 t) { Translate(t, Space.Self); }
         public void Translate(Vector3 t, Space relativeTo) {
@@ -135,11 +131,6 @@ namespace UnityEngine {
         public void Rotate(Vector3 axis, float angle, Space relativeTo) {
             var q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) _localRotation = _localRotation * q; else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
         public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
         public void LookAt(Transform target) { LookAt(target.position); }
@@ -174,29 +165,12 @@ namespace UnityEngine {
             get { var r = AnchorReference; return new Vector2(localPosition.x - r.x, localPosition.y - r.y); }
             set { var r = AnchorReference; localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-        }
         public Rect rect {
             get {
                 var pr = ParentRect;
                 var size = new Vector2(pr.width * (_anchorMax.x - _anchorMin.x) + _sizeDelta.x, pr.height * (_anchorMax.y - _anchorMin.y) + _sizeDelta.y);
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
-        }
-        public Vector2 offsetMin {
-            get { var r = rect; var a = anchoredPosition; return new Vector2(a.x + r.xMin, a.y + r.yMin) - AnchorCornerOffset(_anchorMin); }
-        }
-        public Vector2 offsetMax {
-            get { var r = rect; var a = anchoredPosition; return new Vector2(a.x + r.xMax, a.y + r.yMax) - AnchorCornerOffset(_anchorMax); }
-        }
-        private Vector2 AnchorCornerOffset(Vector2 anchor) {
-            var pr = ParentRect;
-            var amin = new Vector2(pr.width * _anchorMin.x, pr.height * _anchorMin.y);
-            var amax = new Vector2(pr.width * _anchorMax.x, pr.height * _anchorMax.y);
-            var refp = new Vector2(Mathf.Lerp(amin.x, amax.x, _pivot.x), Mathf.Lerp(amin.y, amax.y, _pivot.y));
-            return new Vector2(pr.width * anchor.x, pr.height * anchor.y) - refp;
         }
         public void SetSizeWithCurrentAnchors(Axis axis, float size) {
             var pr = ParentRect;
@@ -209,11 +183,6 @@ namespace UnityEngine {
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
-        }
-        public void GetLocalCorners(Vector3[] corners) {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
         public enum Axis { Horizontal = 0, Vertical = 1 }
     }

@@ -14,7 +14,6 @@ namespace UnityEngine {
 
     public abstract class StateMachineBehaviour : ScriptableObject {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -100,10 +99,6 @@ namespace UnityEngine {
         public AnimationClip clip { get { return _clip; } set { _clip = value; } }
         public bool playAutomatically { get { return _playAutomatically; } set { _playAutomatically = value; } }
 
-        public void AddClip(AnimationClip clip, string newName) {
-            _clips.Add(clip);
-            _clipNames.Add(newName);
-        }
         public AnimationClip GetClip(string name) {
             int i = _clipNames.LastIndexOf(name);
             if (i >= 0) return _clips[i];

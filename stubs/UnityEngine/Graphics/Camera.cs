@@ -3,21 +3,13 @@
 // perspective), from its transform and the screen size (or its target texture's size).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2, CustomAxis = 3 }
-
     public sealed class Camera : Behaviour {
         [SerializeField] private bool _orthographic;
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _fieldOfView = 60f;
-        [SerializeField] private float _nearClipPlane = 0.3f, _farClipPlane = 1000f;
         [SerializeField] private float _depth;
-        [SerializeField] private int _cullingMask = -1;
-        [SerializeField] private Color _backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
-        [SerializeField] private CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
         [SerializeField] private RenderTexture _targetTexture;
         [SerializeField] private Rect _rect = new Rect(0f, 0f, 1f, 1f);
         private float _aspect = -1f;
@@ -34,29 +26,11 @@ namespace UnityEngine {
             }
         }
         public static Camera current { get { return null; } }
-        public static Camera[] allCameras {
-            get {
-                return Engine.AllGameObjects().Where(g => g.activeInHierarchy)
-                    .SelectMany(g => g.Components.OfType<Camera>()).Where(c => c.enabled).ToArray();
-            }
-        }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
-        public float fieldOfView { get { return _fieldOfView; } set { _fieldOfView = value; } }
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
-        public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
         public float depth { get { return _depth; } set { _depth = value; } }
-        public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
-        public int eventMask { get; set; } = -1;
-        public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
-        public CameraClearFlags clearFlags { get { return _clearFlags; } set { _clearFlags = value; } }
         public RenderTexture targetTexture { get { return IsNull(_targetTexture) ? null : _targetTexture; } set { _targetTexture = value; } }
-        public TransparencySortMode transparencySortMode { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; } = true;
 
         public Rect rect { get { return _rect; } set { _rect = value; } }
         private float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
@@ -72,8 +46,6 @@ namespace UnityEngine {
                 _rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
             }
         }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect {
             get {
                 if (_aspect > 0f) return _aspect;
@@ -82,10 +54,8 @@ namespace UnityEngine {
             }
             set { _aspect = value; }
         }
-        public void ResetAspect() { _aspect = -1f; }
 
         public void Render() { RenderCount++; }
-        public void RenderWithShader(Shader shader, string replacementTag) { RenderCount++; }
 
         // --- maths ---------------------------------------------------------------------------
         // Camera space here: x right, y up, z forward (distance in front of the camera); scale is ignored.
@@ -117,11 +87,6 @@ namespace UnityEngine {
         }
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-        public Matrix4x4 worldToCameraMatrix {
-            get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
-        }
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
     }
 
     public static class Gizmos {
@@ -132,11 +97,6 @@ namespace UnityEngine {
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
-        public static void DrawGUITexture(Rect screenRect, Texture texture) { }
-        public static void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect) { }
     }
 }

@@ -5,12 +5,10 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public sealed class Shader : Object {
         private static readonly Dictionary<string, Shader> _byName = new Dictionary<string, Shader>();
-        private static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
         private static readonly List<string> _names = new List<string>();
         static Shader() { Engine.ResetStatics += () => _byName.Clear(); }
 
         public int renderQueue { get; set; } = 2000;
-        public bool isSupported { get { return true; } }
         private Shader(string name) { this.name = name; }
 
         // Any name is found: the stand-in has no shader files, only the names the game asks for.
@@ -19,18 +17,11 @@ namespace UnityEngine {
             if (!_byName.TryGetValue(name, out var s) || IsNull(s)) _byName[name] = s = new Shader(name);
             return s;
         }
-        public static int PropertyToID(string name) {
-            if (!_ids.TryGetValue(name, out var id)) { id = _names.Count + 1; _ids[name] = id; _names.Add(name); }
-            return id;
-        }
         internal static string IDToName(int id) { return id >= 1 && id <= _names.Count ? _names[id - 1] : "#" + id; }
     }
 
     public class Material : Object {
         private Dictionary<string, object> _props = new Dictionary<string, object>();
-        private Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
-        private Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
-        private HashSet<string> _keywords = new HashSet<string>();
         private int _renderQueue = -1;
         // The renderer that made this material as its own instance (Renderer.material), if any.
         internal object Owner;
@@ -38,9 +29,6 @@ namespace UnityEngine {
         // Object.Instantiate copies a material member by member; the copy takes its own tables (and no owner).
         internal override void OnCloned() {
             _props = new Dictionary<string, object>(_props);
-            _offsets = new Dictionary<string, Vector2>(_offsets);
-            _scales = new Dictionary<string, Vector2>(_scales);
-            _keywords = new HashSet<string>(_keywords);
             Owner = null;
         }
 
@@ -55,11 +43,7 @@ namespace UnityEngine {
             shader = source.shader;
             _renderQueue = source._renderQueue;
             foreach (var p in source._props) _props[p.Key] = p.Value;
-            foreach (var p in source._offsets) _offsets[p.Key] = p.Value;
-            foreach (var p in source._scales) _scales[p.Key] = p.Value;
-            _keywords.UnionWith(source._keywords);
         }
-        public void CopyPropertiesFromMaterial(Material mat) { CopyFrom(mat); }
 
         internal Material Instantiated(object owner) {
             var m = new Material(this) { name = name + " (Instance)" };
@@ -72,17 +56,9 @@ namespace UnityEngine {
             get { return _renderQueue >= 0 ? _renderQueue : shader != null ? shader.renderQueue : 2000; }
             set { _renderQueue = value; }
         }
-        public string[] shaderKeywords { get { return new List<string>(_keywords).ToArray(); } set { _keywords.Clear(); if (value != null) _keywords.UnionWith(value); } }
-        public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
-        public int passCount { get { return 1; } }
-        public void SetPass(int pass) { }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         // The stand-in does not know the shaders' property lists: a property exists once it is set, and
         // the common ones (_Color, _MainTex) always exist.
@@ -123,17 +99,6 @@ namespace UnityEngine {
         public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
         public Texture GetTexture(string name) { var t = Get<Texture>(name, null); return IsNull(t) ? null : t; }
         public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
-
-        public void SetTextureOffset(string name, Vector2 value) { _offsets[name] = value; }
-        public Vector2 GetTextureOffset(string name) { return _offsets.TryGetValue(name, out var v) ? v : Vector2.zero; }
-        public void SetTextureScale(string name, Vector2 value) { _scales[name] = value; }
-        public Vector2 GetTextureScale(string name) { return _scales.TryGetValue(name, out var v) ? v : Vector2.one; }
-
-        public void SetMatrix(string name, Matrix4x4 value) { _props[name] = value; }
-        public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
-        public void SetFloatArray(string name, float[] values) { _props[name] = (float[])values.Clone(); }
-        public void SetColorArray(string name, Color[] values) { _props[name] = (Color[])values.Clone(); }
-        public void SetVectorArray(string name, Vector4[] values) { _props[name] = (Vector4[])values.Clone(); }
 
         public void Lerp(Material start, Material end, float t) {
             foreach (var p in start._props)

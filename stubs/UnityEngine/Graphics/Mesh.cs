@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
-
     public struct CombineInstance {
         public Mesh mesh { get; set; }
         public int subMeshIndex { get; set; }
@@ -34,7 +32,6 @@ namespace UnityEngine {
             };
         }
 
-        public bool isReadable { get { return true; } }
         public int vertexCount { get { return _vertices.Length; } }
         public int subMeshCount {
             get { return _subMeshes.Length; }
@@ -100,7 +97,6 @@ namespace UnityEngine {
         }
 
         public int[] GetTriangles(int submesh) { CheckSub(submesh); return Copy(_subMeshes[submesh]); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
         public void SetTriangles(int[] triangles, int submesh) { SetTriangles(triangles, submesh, true); }
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds) {
             CheckSub(submesh);
@@ -112,28 +108,13 @@ namespace UnityEngine {
         }
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh, true); }
         public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds) { SetTriangles(triangles.ToArray(), submesh, calculateBounds); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh, true); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds) { SetTriangles(indices, submesh, calculateBounds); }
         private void CheckSub(int submesh) {
             if (submesh < 0 || submesh >= _subMeshes.Length) throw new IndexOutOfRangeException("Failed getting triangles. Submesh index is out of bounds.");
         }
 
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
         public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(_vertices); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void GetNormals(List<Vector3> result) { result.Clear(); result.AddRange(_normals); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-        public void GetColors(List<Color> result) { result.Clear(); result.AddRange(_colors); }
-        public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs) {
-            var a = uvs.ToArray();
-            switch (channel) { case 0: uv = a; break; case 1: uv2 = a; break; case 2: uv3 = a; break; case 3: uv4 = a; break; default: throw new ArgumentException("channel"); }
-        }
-        public void GetUVs(int channel, List<Vector2> result) {
-            result.Clear();
-            result.AddRange(channel == 0 ? _uv : channel == 1 ? _uv2 : channel == 2 ? _uv3 : _uv4);
-        }
 
         public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout) {
@@ -153,22 +134,6 @@ namespace UnityEngine {
             b.SetMinMax(min, max);
             _bounds = b;
         }
-
-        public void RecalculateNormals() {
-            var n = new Vector3[_vertices.Length];
-            foreach (var tris in _subMeshes)
-                for (int i = 0; i + 2 < tris.Length; i += 3) {
-                    Vector3 a = _vertices[tris[i]], b = _vertices[tris[i + 1]], c = _vertices[tris[i + 2]];
-                    var face = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += face; n[tris[i + 1]] += face; n[tris[i + 2]] += face;
-                }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            _normals = n;
-        }
-        public void RecalculateTangents() { _tangents = new Vector4[_vertices.Length]; }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
 
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }

@@ -5,9 +5,7 @@ using System;
 using System.Linq;
 
 namespace UnityEngine {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
 
     public class Renderer : Component {
         [SerializeField] private bool _enabled = true;
@@ -16,13 +14,9 @@ namespace UnityEngine {
         [SerializeField] private string _sortingLayerName = "Default";
 
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
-        // Nothing is culled: a renderer counts as seen while it is enabled on an active object.
-        public bool isVisible { get { return _enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
         public string sortingLayerName { get { return _sortingLayerName; } set { _sortingLayerName = value ?? "Default"; } }
         public int sortingLayerID { get { return 0; } set { } }
-        public bool receiveShadows { get; set; } = true;
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 
         public Material sharedMaterial {
             get { return _materials.Length > 0 && !IsNull(_materials[0]) ? _materials[0] : null; }
@@ -99,7 +93,6 @@ namespace UnityEngine {
         public bool flipY { get { return _flipY; } set { _flipY = value; } }
         public Vector2 size { get { return _size; } set { _size = value; } }
         public SpriteDrawMode drawMode { get; set; }
-        public SpriteMaskInteraction maskInteraction { get; set; }
 
         internal override bool LocalBounds(out Bounds local) {
             var s = sprite;
@@ -115,7 +108,6 @@ namespace UnityEngine {
     }
 
     public sealed class MeshRenderer : Renderer {
-        public Mesh additionalVertexStreams { get; set; }
         internal override bool LocalBounds(out Bounds local) {
             var f = GetComponent<MeshFilter>();
             var mesh = f == null ? null : f.sharedMesh;

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine API (Sprite), written for running the game's scripts outside Unity.
 namespace UnityEngine {
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-    public enum SpritePackingMode { Tight = 0, Rectangle = 1 }
 
     public sealed class Sprite : Object {
         private Texture2D _texture;
@@ -9,14 +8,10 @@ namespace UnityEngine {
 
         public Texture2D texture { get { return IsNull(_texture) ? null : _texture; } }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
         // In pixels from the rect's bottom-left corner (Sprite.Create takes it normalised).
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public Vector4 border { get; private set; }
-        public bool packed { get { return false; } }
-        public SpritePackingMode packingMode { get { return SpritePackingMode.Rectangle; } }
 
         // Local bounds in world units around the pivot; a sprite is 0.2 deep, as in Unity.
         public Bounds bounds {

@@ -11,7 +11,6 @@ namespace UnityEngine {
         PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ETC2_RGBA8 = 47, R8 = 63
     }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGBFloat = 11, RHalf = 15, R8 = 16, RFloat = 14 }
     public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
@@ -20,10 +19,6 @@ namespace UnityEngine {
         public virtual int width { get { return _width; } set { _width = value; } }
         public virtual int height { get { return _height; } set { _height = value; } }
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize { get { return new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height); } }
         public Texture() { name = ""; }
     }
 
@@ -33,8 +28,6 @@ namespace UnityEngine {
         internal override void OnCloned() { _pixels = (Color32[])_pixels.Clone(); }
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
-        public bool isReadable { get { return true; } }
-        public bool alphaIsTransparency { get; set; }
         // How many times Apply was called (the upload to the graphics card is not simulated).
         internal int ApplyCount;
 
@@ -87,15 +80,6 @@ namespace UnityEngine {
         public Color GetPixel(int x, int y) {
             if (_pixels.Length == 0) return Color.clear;
             return _pixels[Wrap(y, _height) * _width + Wrap(x, _width)];
-        }
-        public Color GetPixelBilinear(float u, float v) {
-            if (_pixels.Length == 0) return Color.clear;
-            float fx = u * _width - 0.5f, fy = v * _height - 0.5f;
-            int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy);
-            float tx = fx - x0, ty = fy - y0;
-            Color a = Color.LerpUnclamped(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-            Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-            return Color.LerpUnclamped(a, b, ty);
         }
         public void SetPixel(int x, int y, Color color) {
             if (_pixels.Length == 0) return;
@@ -208,14 +192,6 @@ namespace UnityEngine {
             }
             return true;
         }
-
-        public static Texture2D whiteTexture { get { return Filled(Color.white); } }
-        public static Texture2D blackTexture { get { return Filled(Color.black); } }
-        private static Texture2D Filled(Color c) {
-            var t = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-            for (int i = 0; i < t._pixels.Length; i++) t._pixels[i] = c;
-            return t;
-        }
     }
 
     public class RenderTexture : Texture {
@@ -223,12 +199,8 @@ namespace UnityEngine {
         private static RenderTexture _active;
         static RenderTexture() { Engine.ResetStatics += () => { _active = null; _temporary.Clear(); }; }
 
-        private bool _created;
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool isPowerOfTwo { get; set; }
         internal bool InTemporaryUse;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
@@ -240,10 +212,8 @@ namespace UnityEngine {
 
         public static RenderTexture active { get { return IsNull(_active) ? null : _active; } set { _active = value; } }
 
-        public bool Create() { _created = true; return true; }
-        public void Release() { _created = false; }
-        public bool IsCreated() { return _created; }
-        public void DiscardContents() { }
+        public bool Create() { return true; }
+        public void Release() { }
 
         // Nothing is rendered into a render texture: every pixel reads as transparent black.
         internal Color32 ReadPixel(int x, int y) { return new Color32(0, 0, 0, 0); }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Text;
 
 namespace UnityEngine {
@@ -51,8 +50,6 @@ namespace UnityEngine {
         public string error { get; private set; }
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
-        public float uploadProgress { get { return 1f; } }
-        public int bytesDownloaded { get { return _bytes.Length; } }
         public int size { get { return _bytes.Length; } }
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public override bool keepWaiting { get { return false; } }
@@ -74,14 +71,10 @@ namespace UnityEngine {
                 return _texture;
             }
         }
-        public Texture2D textureNonReadable { get { return texture; } }
         public void LoadImageIntoTexture(Texture2D tex) {
             if (tex == null) throw new ArgumentNullException("tex");
             if (!tex.LoadImage(_bytes)) Debug.LogError("LoadImageIntoTexture: the data is not a PNG image (" + url + ")");
         }
-
-        public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return s == null ? null : WebUtility.UrlDecode(s); }
 
         public void Dispose() { }
     }

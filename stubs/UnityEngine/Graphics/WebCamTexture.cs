@@ -59,8 +59,6 @@ namespace UnityEngine {
         public bool isPlaying { get { return _playing && !_destroyed; } }
         public bool didUpdateThisFrame { get { return isPlaying && !_paused; } }
         public int videoRotationAngle { get { return _started ? FrameRotationAngle : 0; } }
-        public bool videoVerticallyMirrored { get { return false; } }
-        public bool isReadable { get { return true; } }
 
         public void Play() {
             if (_destroyed) return;

@@ -178,7 +178,6 @@ namespace UnityEngine {
         }
         public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
         public ContactPoint2D[] contacts { get; set; }
-        public Vector2 relativeVelocity { get; set; }
     }
 
     public struct RaycastHit2D {
@@ -192,7 +191,6 @@ namespace UnityEngine {
 
     public static class Physics2D {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         private static readonly Vector2 DefaultGravity = new Vector2(0f, -9.81f);
         private static Vector2 _gravity = DefaultGravity;
 

@@ -66,8 +66,6 @@ namespace UnityEngine {
             rt.rotation = Quaternion.identity;
             rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
         }
-
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour {
@@ -125,8 +123,6 @@ namespace UnityEngine {
             var s = cam.WorldToScreenPoint(worldPoint);
             return new Vector2(s.x, s.y);
         }
-
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) { return rectTransform.rect; }
     }
 }
 
@@ -142,11 +138,7 @@ namespace UnityEngine.UI {
         [SerializeField] private float m_MatchWidthOrHeight;
         [SerializeField] private float m_ReferencePixelsPerUnit = 100f;
 
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; Apply(); } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); Apply(); } }
-        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; Apply(); } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; Apply(); } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; Apply(); } }
         public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
 
         protected override void OnEnable() { base.OnEnable(); Apply(); }

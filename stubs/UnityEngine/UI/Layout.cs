@@ -45,8 +45,6 @@ namespace UnityEngine.UI {
             }
         }
 
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public abstract void SetLayoutHorizontal();
         public abstract void SetLayoutVertical();
 
@@ -95,8 +93,6 @@ namespace UnityEngine.UI {
         public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
         public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
         // Off by default here: children keep their own size (sizeDelta) unless the group is told to size them.
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 
         internal abstract bool IsVertical { get; }
 
@@ -199,7 +195,6 @@ namespace UnityEngine.UI {
             if (layoutRoot != null) Rebuild(new[] { layoutRoot.transform });
         }
         // Layout is redone every frame anyway.
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
 
         internal static void RebuildFrame() {
             if (_lastFrame == Engine.FrameCount) return;

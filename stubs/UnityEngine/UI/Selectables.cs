@@ -17,7 +17,6 @@ namespace UnityEngine.UI {
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
 
@@ -90,13 +89,11 @@ namespace UnityEngine.UI {
     }
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler {
-        public enum ToggleTransition { None, Fade }
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleGroup m_Group;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
 
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -190,22 +187,14 @@ namespace UnityEngine.UI {
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private bool m_ReadOnly;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private string m_Text = "";
         private bool _focused;
 
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
-        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-        public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public bool isFocused { get { return _focused; } }
 
         // Setting the text drops characters the content type refuses, cuts at the character limit, shows it in
         // the text component and fires onValueChanged when it changed.
@@ -219,7 +208,6 @@ namespace UnityEngine.UI {
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
-        public void SetTextWithoutNotify(string value) { m_Text = Filter(value ?? ""); UpdateLabel(); }
 
         private string Filter(string v) {
             v = v.Replace("\0", "");
@@ -285,10 +273,8 @@ namespace UnityEngine.UI {
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
         private Vector2 _grabOffset;
 
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateHandle(); } }
         public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateHandle(); } }
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); UpdateHandle(); } }
-        public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value, true); } }
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         // Clamped to 0..1 (and rounded to the steps, if any); onValueChanged fires when it changes.
@@ -300,7 +286,6 @@ namespace UnityEngine.UI {
             }
             set { Set(value, true); }
         }
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         private void Set(float input, bool sendCallback) {
             float before = value;
