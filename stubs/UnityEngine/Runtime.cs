@@ -40,7 +40,7 @@ namespace UnityEngine {
         public static string dataPath { get; private set; }
         /// <summary>Set by the host to run a platform's path (the stand-in starts as the Linux player).</summary>
         public static RuntimePlatform platform { get; set; }
-        public static bool isEditor { get; set; }
+        public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; }
         /// <summary>Records of what the game asked: URLs opened, quits and screenshots.</summary>
@@ -53,7 +53,6 @@ namespace UnityEngine {
             streamingAssetsPath = Path.Combine(dataPath, "StreamingAssets");
             Directory.CreateDirectory(streamingAssetsPath);
             platform = RuntimePlatform.LinuxPlayer;
-            isEditor = false;
             targetFrameRate = -1;
             loadedLevelName = "";
             OpenedUrls.Clear();
