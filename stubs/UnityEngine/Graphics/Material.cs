@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public sealed class Shader : Object {
         private static readonly Dictionary<string, Shader> _byName = new Dictionary<string, Shader>();
-        private static readonly List<string> _names = new List<string>();
         static Shader() { Engine.ResetStatics += () => _byName.Clear(); }
 
         public int renderQueue { get; set; } = 2000;
@@ -17,7 +16,6 @@ namespace UnityEngine {
             if (!_byName.TryGetValue(name, out var s) || IsNull(s)) _byName[name] = s = new Shader(name);
             return s;
         }
-        internal static string IDToName(int id) { return id >= 1 && id <= _names.Count ? _names[id - 1] : "#" + id; }
     }
 
     public class Material : Object {
@@ -60,45 +58,30 @@ namespace UnityEngine {
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        // The stand-in does not know the shaders' property lists: a property exists once it is set, and
-        // the common ones (_Color, _MainTex) always exist.
-        public bool HasProperty(string name) { return _props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
-        public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
-
         private T Get<T>(string name, T fallback) { return _props.TryGetValue(name, out var v) && v is T t ? t : fallback; }
 
         public void SetColor(string name, Color value) { _props[name] = value; }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
         public Color GetColor(string name) {
             if (_props.TryGetValue(name, out var v) && v is Vector4 vec) return vec;
             return Get(name, name == "_Color" ? Color.white : Color.clear);
         }
-        public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
 
         public void SetFloat(string name, float value) { _props[name] = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
         public float GetFloat(string name) {
             if (_props.TryGetValue(name, out var v) && v is int i) return i;
             return Get(name, 0f);
         }
-        public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
         public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
         public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetVector(string name, Vector4 value) { _props[name] = value; }
-        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
         public Vector4 GetVector(string name) {
             if (_props.TryGetValue(name, out var v) && v is Color c) return c;
             return Get(name, Vector4.zero);
         }
-        public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
 
         public void SetTexture(string name, Texture value) { _props[name] = value; }
-        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
         public Texture GetTexture(string name) { var t = Get<Texture>(name, null); return IsNull(t) ? null : t; }
-        public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
 
         public void Lerp(Material start, Material end, float t) {
             foreach (var p in start._props)

@@ -29,22 +29,14 @@ namespace UnityEngine {
         public static Color FrameColor { get; set; } = DefaultFrameColor;
         /// <summary>For the host: the videoRotationAngle a playing camera reports.</summary>
         public static int FrameRotationAngle { get; set; }
-        /// <summary>For the host: the frame size used when the game does not request one.</summary>
+        /// <summary>For the host: the frame size of a playing camera.</summary>
         public static Vector2 FrameSize { get; set; } = new Vector2(640, 480);
 
         private bool _playing, _paused, _started;
         private string _deviceName = "";
 
-        public WebCamTexture() : this("", 0, 0, 0) { }
-        public WebCamTexture(string deviceName) : this(deviceName, 0, 0, 0) { }
-        public WebCamTexture(int requestedWidth, int requestedHeight) : this("", requestedWidth, requestedHeight, 0) { }
-        public WebCamTexture(int requestedWidth, int requestedHeight, int requestedFPS) : this("", requestedWidth, requestedHeight, requestedFPS) { }
-        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) : this(deviceName, requestedWidth, requestedHeight, 0) { }
-        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS) {
+        public WebCamTexture(string deviceName) {
             _deviceName = deviceName ?? "";
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
-            this.requestedFPS = requestedFPS;
             // Until the first frame arrives a web cam texture reports 16 x 16.
             _width = 16; _height = 16;
         }
@@ -53,9 +45,6 @@ namespace UnityEngine {
             get { return _deviceName; }
             set { if (_playing) Debug.LogError("Cannot change the device of a playing WebCamTexture"); else _deviceName = value ?? ""; }
         }
-        public int requestedWidth { get; set; }
-        public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get { return _playing && !_destroyed; } }
         public bool didUpdateThisFrame { get { return isPlaying && !_paused; } }
         public int videoRotationAngle { get { return _started ? FrameRotationAngle : 0; } }
@@ -71,8 +60,8 @@ namespace UnityEngine {
             if (_deviceName == "") _deviceName = list[0].name;
             if (!_playing) Engine.Write("WebCamTexture.Play " + _deviceName);
             _playing = true; _paused = false; _started = true;
-            _width = requestedWidth > 0 ? requestedWidth : (int)FrameSize.x;
-            _height = requestedHeight > 0 ? requestedHeight : (int)FrameSize.y;
+            _width = (int)FrameSize.x;
+            _height = (int)FrameSize.y;
         }
         public void Pause() { if (_playing) _paused = true; }
         public void Stop() {
