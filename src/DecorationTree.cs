@@ -86,8 +86,7 @@ public class DecorationTree : MonoBehaviour
                 Vector3 screenPoint = GetLast().transform.position;
                 screenPoint.y += GetLast().sprite.bounds.size.y;
 
-                // The 1080 pixels are a fixed screen height rather than Screen.height.
-                if (MainCamera.WorldToScreenPoint(screenPoint).y > 1080f)
+                if (MainCamera.WorldToScreenPoint(screenPoint).y > Screen.height)
                 {
                     ReuseInverse();
                 }
@@ -150,7 +149,9 @@ public class DecorationTree : MonoBehaviour
         last.transform.position = newPos;
 
 
-        float xScale = InitSize - (_imaginaryCountElements * DecreaseRate);
+        // The new bottom piece takes the place below the first one, PiecePerScreen + 1 below the
+        // next top.
+        float xScale = InitSize - ((_imaginaryCountElements - PiecePerScreen - 1) * DecreaseRate);
 
         if (xScale <= 0)
             xScale = 0;
@@ -158,8 +159,8 @@ public class DecorationTree : MonoBehaviour
         last.transform.localScale = new Vector3(xScale, InitSize, 1);
         last.transform.localRotation = Quaternion.identity;
 
-        last.GetComponent<SpriteRenderer>().sortingOrder = _sortingOrder;
-        _sortingOrder--;
+        // Sorted one above the current bottom, as Reuse sorts a new top one below the top.
+        last.GetComponent<SpriteRenderer>().sortingOrder = GetFirst().sortingOrder + 1;
         _imaginaryCountElements--;
 
         _pieces.RemoveAt(_pieces.Count - 1);

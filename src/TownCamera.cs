@@ -117,6 +117,8 @@ public class TownCamera : MonoBehaviour
         }
 
         UpdateTouch();
+        if (!_isSingleTouch)
+            SlowDown();
     }
 
     private void LateUpdate()
@@ -297,7 +299,7 @@ public class TownCamera : MonoBehaviour
 
         _startPosition = touchPosition;
 
-        camera_position = _transform.position;
+        camera_position = _lastPosition = _transform.position;
 
         // Level time is used so the tap window is measured in the same clock as PressUp.
         _tapTimer = Time.timeSinceLevelLoad;

@@ -64,6 +64,7 @@ public class TownGame : MonoBehaviour {
         _thisGameProgress = PlayerProgress.GetProgress(_gameType);
 
         bool particleShown = false;
+        bool fading = false;
 
         if (!_gameUnlocked)
         {
@@ -77,6 +78,7 @@ public class TownGame : MonoBehaviour {
         {
             if (_townProgress == _thisGameProgress)
             {
+                fading = true;
                 StartCoroutine(ShowFade());
                 // Relies on LinkMap having run in the map's Awake before this Start.
                 _townMap.MoveCameraToPoint(_thisGameProgress);
@@ -99,7 +101,9 @@ public class TownGame : MonoBehaviour {
         if (_townProgress >= _thisGameProgress)
         {
             GetComponent<Collider2D>().enabled = true;
-            ReplaceA(1.0f);
+            // A building that is fading in keeps the fade's alpha.
+            if (!fading)
+                ReplaceA(1.0f);
         }
         else if (_townProgress == _thisGameProgress - 1)
         {
@@ -140,6 +144,7 @@ public class TownGame : MonoBehaviour {
             col.a += Time.deltaTime;
             yield return null;
         }
+        _pen.color = Color.white;
     }
 
     public void LinkMap(TownMap townMap)

@@ -36,6 +36,8 @@ public class TreePiece : MonoBehaviour
 	public void InitFirst()
 	{
 		this.AddDecorationPlace(1);
+		for (var i = 1; i < this._decorationPlaces.Count; i++)
+			this._decorationPlaces[i].SetActive(false);
 		this._decorationPlaces[0].SetActive(true);
 		this._decorationPlaces[0].transform.localPosition = Vector3.zero;
 	}

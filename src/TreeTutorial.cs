@@ -68,6 +68,9 @@ public class TreeTutorial : MonoBehaviour
 			}
 		}
 
+		// The pointer of an earlier spawn goes, so a restart shows one.
+		if (_tutorialAnimation)
+			Destroy(_tutorialAnimation.gameObject);
 		GameObject _t = (GameObject) Instantiate(_tutorialPrefab, minPosition, Quaternion.identity);
 		_tutorialAnimation =  _t.GetComponent<Animator>();
 		_tutorialAnimation.SetBool(isShown, true);

@@ -440,5 +440,9 @@ public class SnowmanStackerTests {
         Assert.False(top.GetComponent<JellySprite>().enabled);
         Assert.True(sc.Camera.transform.position.y < 2.1f);
         Assert.Equal(Color.blue, sc.BgMesh.colors[1]);
+        // Back down, the tree is rebuilt from the top: wider and drawn over going down, as it was stacked.
+        var pieces = sc.Tree.Cast<Transform>().OrderByDescending(t => t.position.y).ToList();
+        Assert.Equal(pieces.Select(t => t.localScale.x).OrderBy(x => x), pieces.Select(t => t.localScale.x));
+        Assert.Equal(pieces.Select(t => t.GetComponent<SpriteRenderer>().sortingOrder).OrderBy(x => x), pieces.Select(t => t.GetComponent<SpriteRenderer>().sortingOrder));
     }
 }

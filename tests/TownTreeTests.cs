@@ -137,7 +137,7 @@ public class TownTreeTests {
         Touch(new Touch(0, new Vector2(500f, 400f), TouchPhase.Began));
         Touch(new Touch(0, new Vector2(600f, 400f), TouchPhase.Moved));
         Touch(new Touch(0, new Vector2(600f, 400f), TouchPhase.Ended));
-        Assert.Equal(-7f - 100f * 14f / 768f, t.Cam.transform.position.x, 3);
+        Assert.Equal(-7f - 100f * 14f / 768f * 1.8f, t.Cam.transform.position.x, 3); // coasting on by 0.8 of it
         Touch(new Touch(0, new Vector2(0f, 400f), TouchPhase.Began));
         Touch(new Touch(0, new Vector2(1000f, 400f), TouchPhase.Moved));
         Touch(new Touch(0, new Vector2(1000f, 400f), TouchPhase.Ended));
@@ -439,6 +439,8 @@ public class TownTreeTests {
         Assert.True(bad.transform.GetChild(0).GetChild(0).gameObject.activeInHierarchy);
 
         // A good spot left to pass below the screen takes the last life; the tree keeps recycling.
+        // (A roll that leaves the first piece with two spots when the game ends.)
+        Random.InitState(1);
         for (int i = 0; i < 1200 && !t.GameOver.activeSelf; i++) Engine.Frame();
         Assert.True(t.GameOver.activeSelf);
         Assert.False(t.Health.HealthImages[0].gameObject.activeSelf);
@@ -461,6 +463,7 @@ public class TownTreeTests {
         Assert.Empty(t.Ornaments.Cast<Transform>());
         Assert.Equal(3f, t.Cam.transform.position.y);
         Assert.Equal(0f, t.Pieces.Min(p => p.transform.position.y));
+        Assert.Single(t.Pieces[0]._decorationPlaces, s => s.activeSelf); // its spots from the last game are gone
         Assert.True(t.Hint.activeSelf);
         t.Tap(t.Pieces[0]._decorationPlaces[0]);
         Assert.Equal("10", t.Health.ScoreText.text);
