@@ -91,8 +91,11 @@ public class DownloadObb : MonoBehaviour
             var uriInObb = Application.streamingAssetsPath + files[i];
             WWW www = new WWW(uriInObb);
             yield return www;
-            // A failed read is not checked; its bytes are still written.
-            File.WriteAllBytes(Application.persistentDataPath + files[i], www.bytes);
+            // A failed read writes nothing, so the copy made before stays.
+            if(www.error == null)
+            {
+                File.WriteAllBytes(Application.persistentDataPath + files[i], www.bytes);
+            }
         }
 
         yield break;

@@ -149,6 +149,8 @@ public class Panel : MonoBehaviour
         if (!initialized)
             Init();
         this.gameObject.SetActive(true);
+        // A transition still running would end after this one and undo it.
+        StopAllCoroutines();
         StartCoroutine(StartTransition(true));
     }
 
@@ -158,7 +160,10 @@ public class Panel : MonoBehaviour
             Init();
         // Coroutines cannot start on an inactive object, and an inactive panel is already hidden.
         if (isActiveAndEnabled)
+        {
+            StopAllCoroutines();
             StartCoroutine(StartTransition(false));
+        }
     }
 
     IEnumerator StartTransition(bool show)

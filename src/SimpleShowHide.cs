@@ -40,6 +40,8 @@ public class SimpleShowHide : MonoBehaviour {
 	{
 		// Activates the object first because a coroutine cannot start on an inactive object.
 		gameObject.SetActive(true);
+		// A transition still running would end after this one and undo it.
+		StopCoroutine("Switch");
 		StartCoroutine("Switch", true);
 	}
 	
@@ -47,6 +49,7 @@ public class SimpleShowHide : MonoBehaviour {
 	{
 		// Does nothing when the object is already inactive, where the coroutine could not start.
 		if (gameObject.activeSelf) {
+			StopCoroutine("Switch");
 			StartCoroutine("Switch", false);
 		}
 	}

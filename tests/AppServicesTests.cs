@@ -114,6 +114,12 @@ public class AppServicesTests {
         panel.ShowTerms();
         Engine.Run(1f);
         Assert.True(terms.gameObject.activeSelf);
+        var page = settingsPage.GetComponent<Panel>();
+        page.Show(); page.Hide(); page.Show();           // back, close and back again before it ends
+        terms.Hide(); terms.Show();
+        Engine.Run(1f);
+        Assert.True(settingsPage.activeSelf);
+        Assert.True(terms.gameObject.activeSelf);
         panel.ShareThisApp();
         var share = Assert.Single(EtceteraAndroid.Shares);
         Assert.Equal((string)World.Get(panel, "_appShareText"), share.Text);
@@ -281,16 +287,22 @@ public class AppServicesTests {
         Assert.Equal("Main", Application.loadedLevelName);
         Assert.Equal(1, GooglePlayDownloader.FetchRequests);
         AssertCopied(names, qcar);
+
+        Directory.Delete(Path.Combine(Application.streamingAssetsPath, "QCAR"), true);
+        Launch();
+        Engine.Run(0.1f);
+        AssertCopied(names, qcar);   // a failed read keeps the earlier copy
     }
 
-    // Runs DownloadObb's copy with nothing in streaming assets and returns the file names it wrote.
+    // Runs DownloadObb's copy with nothing in streaming assets and returns the file names it reads.
     private static string[] AllCopied() {
         Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "QCAR"));
         var obb = World.Make<DownloadObb>("Dry");
         var copy = (IEnumerator)World.Call(obb, "CopyStreamingAssets");
-        while (copy.MoveNext()) { }
+        var names = new System.Collections.Generic.List<string>();
+        while (copy.MoveNext()) if (copy.Current is WWW w) names.Add(Path.GetFileName(w.url));
         UnityEngine.Object.DestroyImmediate(obb.gameObject);
-        return Directory.GetFiles(Path.Combine(Application.persistentDataPath, "QCAR")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+        return names.OrderBy(n => n).ToArray();
     }
 
     private static void AssertCopied(string[] names, string qcar) {
