@@ -50,6 +50,10 @@ public class GrownupChecker : MonoBehaviour
         // call excludes -1, which can never be drawn.
         _questionId = GetRandom(0, _questions.Length, _questionId);
         QuestionText.text = _questions[_questionId];
+        // A new question starts from the first digit, with no star lit.
+        _select = 1;
+        _unlockNumber = 0;
+        DisableLocks();
     }
 
     private void GetDialButtons()

@@ -28,6 +28,8 @@ public class PinboardTableItem : MonoBehaviour
         // The cast assumes this item sits on a UI RectTransform.
         _rectTransform = (RectTransform) transform;
         _glowTransform = Glow.GetComponent<RectTransform>();
+        //Save starting position, before any hovering raises the item
+        _startY = _rectTransform.anchoredPosition.y;
     }
 
     void OnEnable()
@@ -66,9 +68,6 @@ public class PinboardTableItem : MonoBehaviour
 
     public void StartHoverMode()
     {
-        //Save stating position
-        _startY = _rectTransform.anchoredPosition.y;
-
         //Called when hovering is possible
         StartCoroutine(Hover());
     }

@@ -287,6 +287,16 @@ public class ProfilesTests {
         gate.SetActive(false);
         gate.SetActive(true);
         Assert.NotEqual(question, checker.QuestionText.text);
+
+        Click(dial[1]);                                  // one digit, then the gate closes and opens again
+        gate.SetActive(false);
+        gate.SetActive(true);
+        Assert.All(checker.Locks, l => Assert.False(l.enabled));
+        int opened = 0;
+        checker.OnCodeCorrect.AddListener(() => opened++);
+        Dial(Answer());
+        Engine.Run(0.7f);
+        Assert.Equal(1, opened);
     }
 
     [Fact]
@@ -478,6 +488,14 @@ public class ProfilesTests {
         Assert.False(Shine(badges[1]).activeSelf);
         Assert.Equal("Sled Errands", controller.GalleryText.text);
         Assert.Equal(Color.green, Shown(gallery, 0));
+
+        profiles.GetCurrentProfile().SeenBadgeState[0] = 1;   // seen once: its table item hovers
+        var item = Fill(Inactive("Item").AddComponent<PinboardTableItem>());
+        item.UnlockedBy = GalleryType.SnowManStacker;
+        for (int i = 0; i < 3; i++) { item.gameObject.SetActive(true); Engine.Run(1f); item.gameObject.SetActive(false); }
+        item.gameObject.SetActive(true);
+        Engine.Frame();
+        Assert.InRange(((RectTransform)item.transform).anchoredPosition.y, 1.5f, 1.7f);
     }
 
     [Fact]
