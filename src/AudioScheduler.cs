@@ -45,9 +45,9 @@ public class AudioScheduler : MonoBehaviour
             // timeScale changes alter the gap.
             yield return new WaitForSeconds(_audioSource.clip.length);
         }
-        // The length check stops an empty main list from looping forever without yielding, which
-        // would freeze the frame.
-        while (_loopMainClips && _mainClips.Length > 0)
+        // The main clips play once, then again while looping is on. The length check stops an empty
+        // main list from looping forever without yielding, which would freeze the frame.
+        do
         {
             for (int i = 0; i < _mainClips.Length; i++)
             {
@@ -56,6 +56,6 @@ public class AudioScheduler : MonoBehaviour
 
                 yield return new WaitForSeconds(_audioSource.clip.length);
             }
-        }
+        } while (_loopMainClips && _mainClips.Length > 0);
     }
 }

@@ -205,6 +205,8 @@ public class SharedPartsTests {
         animator.GetComponent<Animator>().Play("Open");
         animator.SetActive(true);
 
+        var once = World.Set(new GameObject("Once", typeof(AudioSource)).AddComponent<AudioScheduler>(),
+            "_introClips", new[] { intro }, "_mainClips", new[] { mainB }, "_loopMainClips", false).GetComponent<AudioSource>();
         var clips = new List<AudioClip>();
         for (int i = 0; i < 270; i++) {   // 4.5 s
             Engine.Frame();
@@ -214,6 +216,8 @@ public class SharedPartsTests {
         }
         Assert.True(late.activeSelf);
         Assert.Equal(new[] { intro, mainA, mainB, mainA }, clips);
+        Assert.Same(mainB, once.clip);                   // looping off: the main clip plays once
+        Assert.False(once.isPlaying);
         Assert.Equal("Start", Application.loadedLevelName);
 
         animator.GetComponent<Animator>().Play("Closed");
