@@ -280,6 +280,7 @@ public class Gallery : MonoBehaviour
         // A 2x2 placeholder. LoadImageIntoTexture resizes it to the image.
         Texture2D texture = new Texture2D(2, 2);
         www.LoadImageIntoTexture(texture);
+        www.Dispose();
         _cardImages[index % _cards.Length].texture = texture;
     }
 

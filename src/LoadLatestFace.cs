@@ -36,11 +36,18 @@ public class LoadLatestFace : MonoBehaviour {
 
         WWW www = new WWW(url);
         yield return www;
+        // A missing or unreadable picture leaves the image untouched.
+        if (www.error != null)
+        {
+            www.Dispose();
+            yield break;
+        }
 
         // The 2x2 size is only a placeholder; LoadImageIntoTexture resizes the texture to the
         // picture.
         Texture2D texture = new Texture2D(2,2);
         www.LoadImageIntoTexture(texture);
+        www.Dispose();
 
         image.texture = texture;
 

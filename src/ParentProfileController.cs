@@ -75,8 +75,8 @@ public class ParentProfileController : MonoBehaviour
         }
 
         // After leaving a feed, an extra half second lets the feed animate away before the tiles
-        // return.
-        if (ActivityFeedActive)
+        // return. OnEnable has cleared the flag by now, so the animator holds the state it had.
+        if (_animator.GetBool("ActivityFeedActive"))
         {
             yield return new WaitForSeconds(0.5f);
         }

@@ -299,7 +299,7 @@ public class ProfileDirectory : ScriptableObject {
         else
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(GetProfilePath(id), FileMode.Open);
+            using FileStream file = File.Open(GetProfilePath(id), FileMode.Open);
             var data = (ProfileInfo)bf.Deserialize(file);
             file.Close();
 

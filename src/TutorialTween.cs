@@ -36,7 +36,7 @@ public class TutorialTween : MonoBehaviour {
 			if ( Mathf.Abs(start.localEulerAngles.z - end.localEulerAngles.z) > 180f )
 			{
 				float n = targetEuler.z;
-				float p = start.eulerAngles.z > 180f ? 360f : -360f;
+				float p = start.localEulerAngles.z > 180f ? 360f : -360f;
 				targetEuler.z = n + p;
 			}
 			

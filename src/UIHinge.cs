@@ -30,11 +30,11 @@ public class UIHinge : MonoBehaviour
         }
         else if (_currentAngle > AngleLerpWeight)
         {
-            _currentAngle -= Time.deltaTime * speed;
+            _currentAngle = Mathf.Max(_currentAngle - Time.deltaTime * speed, 0);
         }
         if (_currentAngle < -AngleLerpWeight)
         {
-            _currentAngle += Time.deltaTime * speed;
+            _currentAngle = Mathf.Min(_currentAngle + Time.deltaTime * speed, 0);
         }
     }
 
