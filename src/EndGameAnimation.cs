@@ -72,10 +72,11 @@ public class EndGameAnimation : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stacks of 7 positions or fewer end here without raising OnDone or OnComplete.
+	/// Stacks of 7 positions or fewer replay no balls; they only wait for the camera, then raise
+	/// OnDone and OnComplete.
 	/// </summary>
 	private IEnumerator LerpToBottom(Vector3 targetPosition) {
-		if (_positions.Count <= 7) yield break;
+		if (_positions.Count <= 7) _currentIndexPut = -1;
 		while (true) {
 			// A negative put index means every slot is filled. Completion then waits for the
 			// camera to come back within 0.1 units of its starting height.

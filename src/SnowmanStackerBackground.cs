@@ -150,11 +150,15 @@ public class SnowmanStackerBackground : MonoBehaviour
 				// if top color reaches end color index is changed by 1, branding it as the new base color
 				curColorIndex += Mathf.RoundToInt(relativePos/Mathf.Abs(relativePos));
 
-                // Stepping past the last colour is clamped back, so the last colour stays once it
-                // is reached.
+                // Stepping past the last colour, or below the first, is clamped back, so the last
+                // colour stays once it is reached and the index never leaves the lists.
                 if (curColorIndex == colorSequence.Count)
                 {
                     curColorIndex = colorSequence.Count - 1;
+                }
+                if (curColorIndex < 0)
+                {
+                    curColorIndex = 0;
                 }
 			}
 		}

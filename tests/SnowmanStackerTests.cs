@@ -400,6 +400,20 @@ public class SnowmanStackerTests {
     }
 
     [Fact]
+    public void AStackPastASmallerBallCapAndACameraBelowTheFirstColourStillEndTheRound() {
+        using var world = new World();
+        var sc = Play();
+        sc.Camera.GetComponentInChildren<SnowmanStackerBackground>().camHeightMap = new List<float> { 4f, 8f };
+        sc.Stacker.maxSnowBallCount = 2;
+        var below = sc.Balls[0].gameObject;
+        for (int i = 1; i <= 3; i++) { var ball = Drop(sc, 0f, 0.5f + 1.5f * i); Land(ball, below); below = ball; }
+        Hit(Drop(sc, 1.5f, 6.5f), below);
+        Engine.Run(3f);
+        Assert.Equal(1, sc.Completed);
+        Assert.True(sc.Popup.activeSelf);
+    }
+
+    [Fact]
     public void TheSceneFollowsTheClimbAndReplaysTheStackAtTheEnd() {
         using var world = new World();
         var sc = Play(0, 2);
