@@ -171,6 +171,10 @@ public class SnowmanStackerCamera : MonoBehaviour
 
     public void ToggleXDirection()
     {
+        // Going back keeps the original position as the target.
+        if (transitioning)
+            return;
+
         if (xDir)
         {
             // The sway target is centred on the top snowball, and the tilt is the sway angle times
@@ -277,6 +281,8 @@ public class SnowmanStackerCamera : MonoBehaviour
             Vector3 pos = tr.position;
             pos.x = newX;
             tr.position = pos;
+            // Update places the camera at xPos, so xPos follows the way back too.
+            xPos = newX;
             yield return 0;
         }
     }

@@ -414,6 +414,20 @@ public class SnowmanStackerTests {
     }
 
     [Fact]
+    public void TheCameraSaysOnceThatItIsBackFromASwayingClimb() {
+        using var world = new World();
+        var sc = Play();
+        var below = sc.Balls[0].gameObject;
+        for (int i = 1; i <= 15; i++) { var ball = Drop(sc, 0f, 0.5f + 1.5f * i); Land(ball, below); below = ball; }
+        Engine.Run(3f);
+        int back = 0;
+        SnowmanStackerCamera.OnCameraResetted += () => back++;
+        Hit(Drop(sc, 1.5f, 24f), below);
+        Engine.Run(3f);
+        Assert.Equal(1, back);
+    }
+
+    [Fact]
     public void TheSceneFollowsTheClimbAndReplaysTheStackAtTheEnd() {
         using var world = new World();
         var sc = Play(0, 2);
