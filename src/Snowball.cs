@@ -30,7 +30,7 @@ public class Snowball : MonoBehaviour
     private GameObject previousSnowball;
     private JellySprite jSprite;
     private SnowmanStacker snowmanStacker;
-    private Color colorWrongPlacement = new Color(0, 192, 255);
+    private Color colorWrongPlacement = new Color(0, 192 / 255f, 1f);
 
     private bool isFadeIn;
     private bool isFaded;
@@ -297,7 +297,7 @@ public class Snowball : MonoBehaviour
                 float angleBetweenSnowballs = Vector2.Angle(transform.position - other.transform.position, Vector2.up);
 
                 if (angleBetweenSnowballs < snowmanStacker.angleToStack
-                    && gameObject.GetComponent<Rigidbody2D>().mass < other.GetComponent<Rigidbody2D>().mass * 1.1f && sBallColl.inStack)
+                    && gameObject.GetComponent<Rigidbody2D>().mass < other.GetComponent<Rigidbody2D>().mass * 1.1f && sBallColl != null && sBallColl.inStack)
                 {
                     if (snowmanStacker.StackCounter + 1 > 1 || sBallColl.Landed)
                     {
@@ -344,7 +344,7 @@ public class Snowball : MonoBehaviour
             float angleBetweenSnowballs = Vector2.Angle(transform.position - other.transform.position, Vector2.up);
 
             if (angleBetweenSnowballs < snowmanStacker.angleToStack
-                && sBallColl.inStack)
+                && sBallColl != null && sBallColl.inStack)
             {
                 if (snowmanStacker.StackCounter + 1 > 1 || sBallColl.Landed)
                 {

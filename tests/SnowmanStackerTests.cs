@@ -254,6 +254,8 @@ public class SnowmanStackerTests {
         Land(ball, start);
         Assert.True(ball.GetComponent<Snowball>().inStack);
         Assert.Equal(2, sc.Snowman.SnowballCount());
+        // A point of the ball below (tagged, but no Snowball) entering the ball's trigger is passed over.
+        ball.SendMessage("OnTriggerEnter2D", Point(start).Collider2D);
         Assert.Single(Object.FindObjectsOfType<PuffDestroyer>());
         Assert.Equal(1, sc.Sounds[1].CurrentEventSource.PlayCount);
         Assert.Equal(1, sc.Sounds[4].CurrentEventSource.PlayCount);
