@@ -18,8 +18,9 @@ public class TapTutorial : MonoBehaviour
         TUTORIAL_PLAYER_PREFS += profileID + "_v" + (IsV2 ? 2 : 1);
         _animator = GetComponent<Animator>();
         SnowmanStacker.OnUserInput += OnInput;
-        ReadFromPlayerPrefs();
-        ActivateTutorial();
+        // The hint shows only while this profile has not seen it.
+        if (!ReadFromPlayerPrefs())
+            ActivateTutorial();
     }
 
     private void ShowTutorial()

@@ -350,8 +350,9 @@ public class SnowmanStackerTests {
     [Fact]
     public void ABestBeatenOnTheSecondBackgroundIsKeptShownAndPhotographedThenRetryAndMainMenu() {
         using var world = new World();
-        var sc = Play(1, 2, p => { p.HighscoreStacker = 7; p.HighscoreStacker2 = 2; });
+        var sc = Play(1, 2, p => { p.HighscoreStacker = 7; p.HighscoreStacker2 = 2; PlayerPrefs.SetInt("SnomanStaker_IsTutorialShown2_v1", 1); });
         var profile = AppController.Instance.Profiles.GetCurrentProfile();
+        Assert.False(sc.Tap.GetComponent<Animator>().GetBool("IsShown"));
         var b1 = Drop(sc, 0f, 2f);
         Land(b1, sc.Balls[0].gameObject);
         Assert.Equal(2, profile.HighscoreStacker2);
