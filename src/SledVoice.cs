@@ -70,7 +70,8 @@ public class SledVoice : MonoBehaviour
     }
 
     /// <summary>
-    /// Prompt 3 is recorded in _prevSound so OnEndMusic can respond to it when it ends.
+    /// Prompt 3 is recorded in _prevSound so OnEndMusic can respond to it when it ends; its
+    /// follow-up (or a throw) then sets _once.
     /// </summary>
     public void OnEndDraw()
     {
@@ -84,8 +85,6 @@ public class SledVoice : MonoBehaviour
         _prevSound = 3;
 
         _tapTutorial.SetActive(true);
-
-        _once = true;
     }
 
     /// <summary>

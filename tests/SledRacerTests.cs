@@ -318,6 +318,8 @@ public class SledRacerTests {
         Assert.Same(s.Clips[3], audio.clip);
         Assert.True(audio.isPlaying);
         Assert.True(tapTutorial.activeSelf);
+        Engine.Run(1.1f);
+        Assert.Same(s.Clips[0], audio.clip);
 
         Tap();
         Assert.False(audio.isPlaying);
