@@ -55,9 +55,10 @@ public class CookieMaker : AGame
     public void Restart()
     {
         InkManager.ClearAll();
-        // Destroys each item's object but does not clear the _items list itself.
+        // Destroys each item's object, then empties the _items list.
         for (int i = 0; i < _items.Count; ++i)
             Destroy(_items[i].gameObject);
+        _items.Clear();
         foreach (Transform sticker in StickerParent)
             Destroy(sticker.gameObject);
     }
