@@ -28,8 +28,7 @@ public class BirdsManager : MonoBehaviour
 	
 	void Update () 
 	{
-		// Exceptions are swallowed; once every entry in Birds has spawned, indexing past the end
-		// throws here every frame.
+		// Exceptions are swallowed.
 		try
 		{
 			MakeBirds();
@@ -40,16 +39,22 @@ public class BirdsManager : MonoBehaviour
 		}
 
 	}
+	void OnEnable()
+	{
+		// Initialize subscribes in Start; this subscribes again when the object is re-enabled.
+		if (_snowmanStacker != null)
+			_snowmanStacker.OnGameReset += Reset;
+	}
+
 	void OnDisable()
 	{
-		// Initialize subscribes in Start but this unsubscribes on every disable, so re-enabling
-		// the object leaves Reset unsubscribed.
 		_snowmanStacker.OnGameReset -= Reset;
 	}
 
 	void MakeBirds()
 	{
-		if(CheckHeight())
+		// Once every entry in Birds has spawned, there is nothing left to check.
+		if(_currentBirdId < Birds.Count && CheckHeight())
 		{
 			// At most one bird spawns per frame, so several thresholds crossed together are
 			// handled over successive frames.

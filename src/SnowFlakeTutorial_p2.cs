@@ -24,8 +24,7 @@ public class SnowFlakeTutorial_p2 : BaseTutorial  {
     }
 
     /// <summary>
-    /// The stroke from 1 to 2 is played twice, and the pointer then goes back from 1 to 0 rather
-    /// than from 2.
+    /// The stroke from 1 to 2 is played twice, and the pointer then goes back from 2 to 0.
     /// </summary>
     IEnumerator Tutorial()
     {
@@ -37,7 +36,7 @@ public class SnowFlakeTutorial_p2 : BaseTutorial  {
         yield return StartCoroutine(_tween.Translation(_wishWriter, _positions[1], _positions[2], 2, _animCurve));
         yield return StartCoroutine(_tween.Translation(_wishWriter, _positions[1], _positions[2], 2, _animCurve));
 
-        yield return StartCoroutine(_tween.Translation(_wishWriter, _positions[1], _positions[0], 0.5f, null));
+        yield return StartCoroutine(_tween.Translation(_wishWriter, _positions[2], _positions[0], 0.5f, null));
 
     }
 }
