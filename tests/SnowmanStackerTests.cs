@@ -254,6 +254,8 @@ public class SnowmanStackerTests {
         Land(ball, start);
         Assert.True(ball.GetComponent<Snowball>().inStack);
         Assert.Equal(2, sc.Snowman.SnowballCount());
+        // A point of the ball below (tagged, but no Snowball) entering the ball's trigger is passed over.
+        ball.SendMessage("OnTriggerEnter2D", Point(start).Collider2D);
         Assert.Single(Object.FindObjectsOfType<PuffDestroyer>());
         Assert.Equal(1, sc.Sounds[1].CurrentEventSource.PlayCount);
         Assert.Equal(1, sc.Sounds[4].CurrentEventSource.PlayCount);
@@ -348,8 +350,9 @@ public class SnowmanStackerTests {
     [Fact]
     public void ABestBeatenOnTheSecondBackgroundIsKeptShownAndPhotographedThenRetryAndMainMenu() {
         using var world = new World();
-        var sc = Play(1, 2, p => { p.HighscoreStacker = 7; p.HighscoreStacker2 = 2; });
+        var sc = Play(1, 2, p => { p.HighscoreStacker = 7; p.HighscoreStacker2 = 2; PlayerPrefs.SetInt("SnomanStaker_IsTutorialShown2_v1", 1); });
         var profile = AppController.Instance.Profiles.GetCurrentProfile();
+        Assert.False(sc.Tap.GetComponent<Animator>().GetBool("IsShown"));
         var b1 = Drop(sc, 0f, 2f);
         Land(b1, sc.Balls[0].gameObject);
         Assert.Equal(2, profile.HighscoreStacker2);
@@ -397,6 +400,34 @@ public class SnowmanStackerTests {
         Engine.Run(1f);
         Assert.Equal("TownMap", Application.loadedLevelName);
         Assert.Equal(5, AppController.Instance.Profiles.GetCurrentProfile().HighscoreStacker2);
+    }
+
+    [Fact]
+    public void AStackPastASmallerBallCapAndACameraBelowTheFirstColourStillEndTheRound() {
+        using var world = new World();
+        var sc = Play();
+        sc.Camera.GetComponentInChildren<SnowmanStackerBackground>().camHeightMap = new List<float> { 4f, 8f };
+        sc.Stacker.maxSnowBallCount = 2;
+        var below = sc.Balls[0].gameObject;
+        for (int i = 1; i <= 3; i++) { var ball = Drop(sc, 0f, 0.5f + 1.5f * i); Land(ball, below); below = ball; }
+        Hit(Drop(sc, 1.5f, 6.5f), below);
+        Engine.Run(3f);
+        Assert.Equal(1, sc.Completed);
+        Assert.True(sc.Popup.activeSelf);
+    }
+
+    [Fact]
+    public void TheCameraSaysOnceThatItIsBackFromASwayingClimb() {
+        using var world = new World();
+        var sc = Play();
+        var below = sc.Balls[0].gameObject;
+        for (int i = 1; i <= 15; i++) { var ball = Drop(sc, 0f, 0.5f + 1.5f * i); Land(ball, below); below = ball; }
+        Engine.Run(3f);
+        int back = 0;
+        SnowmanStackerCamera.OnCameraResetted += () => back++;
+        Hit(Drop(sc, 1.5f, 24f), below);
+        Engine.Run(3f);
+        Assert.Equal(1, back);
     }
 
     [Fact]
