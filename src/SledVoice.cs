@@ -70,8 +70,7 @@ public class SledVoice : MonoBehaviour
     }
 
     /// <summary>
-    /// Prompt 3 is recorded in _prevSound so OnEndMusic can respond to it when it ends; its
-    /// follow-up (or a throw) then sets _once.
+    /// Prompt 3 is recorded in _prevSound so OnEndMusic can respond to it when it ends.
     /// </summary>
     public void OnEndDraw()
     {
@@ -85,6 +84,8 @@ public class SledVoice : MonoBehaviour
         _prevSound = 3;
 
         _tapTutorial.SetActive(true);
+
+        _once = true;
     }
 
     /// <summary>
@@ -102,12 +103,12 @@ public class SledVoice : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The follow-up of prompt 3, which OnEndDraw played once and then set _once.
+    /// </summary>
     public void OnLetKeep()
     {
         if (_blocked)
-            return;
-
-        if (_once)
             return;
 
         VoiceOverManager.Instance.StartVoice(0);
