@@ -89,6 +89,7 @@ public class ParticlesMesh : LineMeshBase {
     public override void SetLinePoints(List<List<LineRecorder.LinePoint>> lineSegments) {
         for (var i = 0; i < lineSegments.Count; i++) {
             _currentSegment = i;
+            _currentIndex = 0;
             var segment = lineSegments[_currentSegment];
             var count = segment.Count;
 
@@ -100,8 +101,8 @@ public class ParticlesMesh : LineMeshBase {
     }
 
     /// <summary>
-    /// Loops until _currentIndex reaches the segment length; AddQuad advances _currentIndex, and
-    /// that increment is what ends the loop.
+    /// Loops until _currentIndex reaches the segment length; AddParticlesForPoint advances
+    /// _currentIndex once per point, and that increment is what ends the loop.
     /// </summary>
     private void AddNewPoints(int segmentLength, List<LineRecorder.LinePoint> segment) {
         while (_currentIndex < segmentLength) {
@@ -115,14 +116,15 @@ public class ParticlesMesh : LineMeshBase {
         if (_amountMultiplier < 1) {
             if (Random.value < _amountMultiplier) { AddQuad(point); }
         } else if (_amountMultiplier > 1) {
-            // A fractional multiplier such as 2.5 runs three times here, while getPointIndex
-            // strides by only two quads per point.
+            // A fractional multiplier such as 2.5 runs three times here, and getPointIndex
+            // strides by three quads per point.
             for (var i = 0; i < _amountMultiplier; i++) {
                 AddQuad(point, i*4);
             }
         } else {
             AddQuad(point);
         }
+        _currentIndex++;
     }
 
     /// <summary>
@@ -163,8 +165,7 @@ public class ParticlesMesh : LineMeshBase {
     }
 
     /// <summary>
-    /// updateOnly moves existing corners rather than writing new ones; every call still advances
-    /// _currentIndex.
+    /// updateOnly moves existing corners rather than writing new ones.
     /// </summary>
     private void AddQuad(LineRecorder.LinePoint point, int indexOffset = 0, bool updateOnly = false) {
         if (updateOnly) {
@@ -178,7 +179,6 @@ public class ParticlesMesh : LineMeshBase {
                 AddPoint(point, indexOffset + c, Corners[c], _spritePositions[r, c]);
             }
         }
-        _currentIndex++;
     }
 
     /// <summary>
@@ -190,7 +190,7 @@ public class ParticlesMesh : LineMeshBase {
         if (_amountMultiplier > 1) {
             // Example: relativeIndex 3 with multiplier 2 gives 3 * 2 * 4 = 24, and the copies use
             // offsets 0 and 4.
-            r *= Mathf.FloorToInt(_amountMultiplier);
+            r *= Mathf.CeilToInt(_amountMultiplier);
         }
         r *= 4;
 
@@ -201,8 +201,10 @@ public class ParticlesMesh : LineMeshBase {
     private void AddPoint(LineRecorder.LinePoint point, int indexOffset, Vector2 offset, Vector2 uv) {
         var i = getPointIndex(point, indexOffset);
 
-        // A loop, because one doubling may not reach a large index.
+        // A loop, because one doubling may not reach a large index; past the cap the quad is
+        // dropped.
         while (i >= _vertexCount) {
+            if (_vertexCount == 65000) { return; }
             DoubleBufferSize();
         }
 

@@ -114,6 +114,9 @@ public class StripMesh : LineMeshBase {
         _mesh.uv = _uvs;
         _mesh.uv2 = _normals;
         _mesh.colors32 = _colors;
+        // Indices past _maxindex may be left from a longer earlier build of the last segment,
+        // e.g. a dot, so they are cleared.
+        System.Array.Clear(_indices, _maxindex, _indices.Length - _maxindex);
         _mesh.triangles = _indices;
         _mesh.bounds = new Bounds(new Vector3(), new Vector3(4f, 4f, 0.001f));
     }

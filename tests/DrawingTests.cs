@@ -181,6 +181,38 @@ public class DrawingTests {
     }
 
     [Fact]
+    public void AParticlesInkSpawnsItsAmountOfQuadsForEachPointAndDropsThosePastTheBufferCap() {
+        foreach (var amount in new[] { 0f, 2.5f }) {
+            using var world = new World();
+            var particles = ScriptableObject.CreateInstance<ParticlesMeshFactory>();
+            particles.AmountMultiplier = amount;
+            var ink = MakeInkManager(out var recorder, particles);
+            ink.SetInk(BrushType.icing);
+            Drag(Line(300f, 100f, 200f, 300f));
+            var v = MeshOf(ink.transform.GetChild(0)).vertices;
+            if (amount == 0f) Assert.All(v, x => Assert.Equal(Vector3.zero, x));
+            else foreach (var p in recorder.lineSegments[0])
+                for (int q = 0; q < 12; q++) Assert.Equal(new Vector3(p.pos.x, p.pos.y, p.creationTime), v[p.relativeIndex * 12 + q]);
+
+            var far = new LineRecorder.LinePoint { pos = new Vector2(0.5f, 0.5f), relativeIndex = 16250 };
+            var saved = ink.SetLinePoints(new List<List<LineRecorder.LinePoint>> { new List<LineRecorder.LinePoint> { far } }, 0, 0f);
+            Assert.Equal(amount == 0f ? 256 : 65000, MeshOf(saved.transform).vertexCount);
+        }
+    }
+
+    [Fact]
+    public void AStrokeGrowingFromADotKeepsNoneOfTheDotsTriangles() {
+        using var world = new World();
+        var ink = MakeInkManager(out var recorder);
+        ink.SetInk(BrushType.icing);
+        Engine.SetTouches(new Touch(0, new Vector2(100, 300), TouchPhase.Moved)); Engine.Frame();
+        Engine.SetTouches(new Touch(0, new Vector2(200, 300), TouchPhase.Moved)); Engine.Frame();
+        Assert.Equal(2, recorder.lineSegments[0].Count);
+        var rebuilt = ink.SetLinePoints(recorder.lineSegments, 0, 0f);
+        Assert.Equal(MeshOf(rebuilt.transform).triangles, MeshOf(ink.transform.GetChild(0)).triangles);
+    }
+
+    [Fact]
     public void OneBrushKeepsGrowingOneStrokeUntilItIsSavedAndTheNextStrokeIsDrawnInFront() {
         using var world = new World();
         var ink = MakeInkManager(out var recorder);
