@@ -101,8 +101,9 @@ public class DataSaver : MonoBehaviour
                     lineSegments.Add(linePoints);
                 }
                 InkBase inkBase = InkManager.Instance.SetLinePoints(lineSegments, brush.ink, brush.z);
-                // Each rebuilt stroke is attached to its saved page number.
-                _pageManager.SetBrush(inkBase, pageData.PageNumber);
+                // Each rebuilt stroke is attached to its page, whose number is its index in the
+                // array; PageNumber is set only for pages passed through SavePage.
+                _pageManager.SetBrush(inkBase, Array.IndexOf(_handbookData.PageData, pageData));
             }
         }
     }

@@ -94,7 +94,8 @@ public class PageManager : MonoBehaviour
             return;
 		}
 
-		_isTweening = true;
+		// A direction of 0 starts no turn, so nothing would clear the flag.
+		_isTweening = dir != 0;
 		_direction = dir;
 
 		_pages[targetPage].gameObject.SetActive(true);
@@ -193,7 +194,10 @@ public class PageManager : MonoBehaviour
 
 		foreach (var brush in _pages[_currentPage].Brushes)
 		{
-			brush.gameObject.SetActive(true);
+			if (brush != null)
+			{
+				brush.gameObject.SetActive(true);
+			}
 		}
 
         if (_tabParent.activeInHierarchy)

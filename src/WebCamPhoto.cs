@@ -85,6 +85,8 @@ public class WebCamPhoto : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         // The 2x2 size is replaced by the decoded image's size.
         var photo = new Texture2D(2, 2);
         photo.LoadImage(data);
+        // The photo shown before is replaced, so its texture is freed.
+        if (_webCamScreen.texture is Texture2D) Destroy(_webCamScreen.texture);
         _webCamScreen.texture = photo;
         _webCamScreen.color = Color.white;
         ScaleTo(photo, flipped, true);
@@ -128,6 +130,8 @@ public class WebCamPhoto : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
 		if (!_webCam.IsRunning)
 		{
+            // The preview replaces the photo shown, so its texture is freed.
+            if (_webCamScreen.texture is Texture2D) Destroy(_webCamScreen.texture);
             _webCam.TargetTexture = _webCamScreen;
 			_webCam.TurnOnFrontCamera();
             _buttonImage.sprite = _takePhotoSprite;

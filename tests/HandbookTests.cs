@@ -309,6 +309,11 @@ public class HandbookTests {
         // The cover and rules pages are templates: leaving them saves nothing.
         TurnTo(b, 0);
         Assert.Equal(2, AppController.Instance.Profiles.GetCurrentProfile().Feed.Count);
+        // A button of direction 0 turns nothing and blocks no later turn.
+        b.Next.Direction = 0;
+        Press(b.Next);
+        TurnTo(b, 1);
+        Assert.Equal(1, b.Pages.CurrentPage);
     }
 
     [Fact]
@@ -376,6 +381,14 @@ public class HandbookTests {
         Assert.Equal((Color32)WebCamTexture.FrameColor, (Color32)shown.GetPixel(5, 5));
         Assert.Equal(Color.white, _book.PhotoScreen.color);
         Assert.Equal(-640f / 480f, _book.PhotoScreen.transform.localScale.x, 4);
+        // A photo replaced on the screen, by a reload or the preview, is freed.
+        TurnTo(_book, 4); TurnTo(_book, 3);
+        Engine.Run(0.5f);
+        Assert.True(shown == null);
+        shown = (Texture2D)_book.PhotoScreen.texture;
+        Press(_book.Photo);
+        Engine.Frame();
+        Assert.True(shown == null);
     }
 
     [Fact]
