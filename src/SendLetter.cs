@@ -92,9 +92,9 @@ public class SendLetter : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoint
         // slower releases spring back.
         if (deltaPos > 20 && tween == null)
         {
-            // This tween is not stored in tween, so a later release can still start the
-            // spring-back while it runs.
-            StartCoroutine(Tween(transform.localPosition, transform.localPosition + _deltaPosition.normalized * 2160, 0.6f, OnTweenComplete));
+            // Stored in tween, so a release while it flies starts neither a second send nor the
+            // spring-back.
+            tween = StartCoroutine(Tween(transform.localPosition, transform.localPosition + _deltaPosition.normalized * 2160, 0.6f, OnTweenComplete));
             _audioSource.clip = _swipeSound;
             _audioSource.loop = false;
             _audioSource.Play();
@@ -105,8 +105,7 @@ public class SendLetter : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoint
             {
                 _particles.emissionRate = 0;
                 _audioSource.Stop();
-                // Only the spring-back is stored in tween; a second release while it runs just
-                // restores dragging.
+                // A second release while a tween runs just restores dragging.
                 tween = StartCoroutine(Tween(transform.localPosition, _defaulPosition, 0.3f));
             }
             _canDrag = true;

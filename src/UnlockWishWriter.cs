@@ -147,8 +147,8 @@ public class UnlockWishWriter : MonoBehaviour
 
 	/// <summary>
 	/// Plays one clip every _troubleshootDelay seconds while still searching, starting at a random
-	/// clip and cycling, e.g. with 3 clips starting at 2: 2, 0, 1, 2. The state is checked only
-	/// after each wait.
+	/// clip and cycling, e.g. with 3 clips starting at 2: 2, 0, 1, 2. The state is checked again
+	/// after each wait, so no clip plays once the target is found.
 	/// </summary>
 	private IEnumerator DoPlayTroubleshootingInstructions()
 	{
@@ -156,6 +156,10 @@ public class UnlockWishWriter : MonoBehaviour
 		while (_state == State.Progress)
 		{
 			yield return new WaitForSeconds(_troubleshootDelay);
+			if (_state != State.Progress)
+			{
+				yield break;
+			}
 			_audioSource.clip = _troubleshootClips[idx];
 			_audioSource.Play();
 			idx = (idx + 1) % _troubleshootClips.Length;

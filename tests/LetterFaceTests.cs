@@ -221,13 +221,16 @@ public class LetterFaceTests {
         Engine.Frame();
 
         Drag(V(512, 384), V(512, 624), 4);
+        Mouse(V(512, 624), false, 2);
+        // A tap on the letter as it flies away sends it no second time.
+        Mouse(V(512, 624), true);
         Mouse(V(512, 624), false);
         World.Frames(40);
 
         Assert.Equal(new Vector3(0f, 2400f, 0f), letter.transform.localPosition);
         Assert.DoesNotContain("SantaLetter/SwipeToSend", app.Analytics.Events);
         RunUntilScene("FirstLetter");
-        Assert.Contains("SantaLetter/SwipeToSend", app.Analytics.Events);
+        Assert.Single(app.Analytics.Events, e => e == "SantaLetter/SwipeToSend");
     }
 
     [Fact]

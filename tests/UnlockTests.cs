@@ -62,6 +62,8 @@ public class UnlockTests {
         Assert.False(searching.activeSelf);
         Engine.Run(1.1f);
         Assert.True(animator.IsTriggerSet("Start"));
+        Engine.Run(20f);                       // found: the troubleshooting voice plays no more
+        Assert.Single(Engine.Log, l => l.EndsWith("plays LookAtTheBox"));
 
         animator.InTransition = true;
         animator.Play("Done");

@@ -121,14 +121,8 @@ namespace Assets.Scripts.Device
             _renderer.material.mainTexture = _webCamTexture;
             _webCamTexture.Play();
 
-            // Size is read later because width and height are not ready right after Play.
+            // Size and rotation are read later because they are not ready right after Play.
             StartCoroutine(DoWaitForCamera());
-
-            var rotationAngle = _webCamTexture.videoRotationAngle;
-            // Over 90 degrees counts as vertically flipped; the object is turned back by the
-            // reported angle.
-            _isVFlipped = rotationAngle > 90;
-            transform.eulerAngles = new Vector3(0, 0, -rotationAngle);
         }
 
         private IEnumerator DoWaitForCamera()
@@ -138,6 +132,12 @@ namespace Assets.Scripts.Device
             {
                 yield return null;
             }
+
+            var rotationAngle = _webCamTexture.videoRotationAngle;
+            // Over 90 degrees counts as vertically flipped; the object is turned back by the
+            // reported angle.
+            _isVFlipped = rotationAngle > 90;
+            transform.eulerAngles = new Vector3(0, 0, -rotationAngle);
 
             var ratio = (float)_webCamTexture.width / (float)_webCamTexture.height;
             // Front cameras mirror horizontally; on iOS the image is flipped vertically.
