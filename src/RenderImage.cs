@@ -23,8 +23,9 @@ public class RenderImage : MonoBehaviour {
 		camTex.ReadPixels(sizeRect, 0, 0);
 		camTex.Apply();
 
-		// The temporary texture is released and the camera detached before the callback so neither
-		// outlives the capture.
+		// The temporary texture is released, and the camera and the active target detached, before
+		// the callback so none outlives the capture.
+		RenderTexture.active = null;
 		RenderTexture.ReleaseTemporary(renderTex);
 		renderCam.targetTexture = null;
 

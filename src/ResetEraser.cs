@@ -25,7 +25,7 @@ public class ResetEraser : MonoBehaviour
 	
 	/// <summary>
 	/// While UpdateTextures is set, both materials show the live render camera output, creating a
-	/// screen-sized temporary target if none is set.
+	/// screen-sized target if none is set, which UpdateOnce and OnDisable destroy.
 	/// </summary>
 	void Update ()
 	{
@@ -33,7 +33,7 @@ public class ResetEraser : MonoBehaviour
 		{
 			if (RenderCam.targetTexture == null)
 			{
-				renderTex = RenderTexture.GetTemporary(Screen.width, Screen.height, 24);
+				renderTex = new RenderTexture(Screen.width, Screen.height, 24);
 				RenderCam.targetTexture = renderTex;
 			}
 
