@@ -75,7 +75,9 @@ public class ButtonManager : MonoBehaviour
         _webCam.gameObject.SetActive(true);
 
 
-        // Entering the camera phase always turns on the front camera.
+        // Entering the camera phase always turns on the front camera; the photo it replaces in
+        // the view is freed.
+        if (_webCam.TargetTexture.texture is Texture2D) Destroy(_webCam.TargetTexture.texture);
         _webCam.TurnOnFrontCamera();
         _backgroundCam.gameObject.SetActive(true);
 

@@ -358,7 +358,7 @@ public class LetterFaceTests {
         Assert.Equal((Screen.width, Screen.height), (eraser.mainTexture.width, eraser.mainTexture.height));
 
         Click(back);
-        Assert.True(webCam.IsRunning && webCam.IsFrontFacing);
+        Assert.True(webCam.IsRunning && webCam.IsFrontFacing && shot == null);
         Click(back);
         Assert.True(!webCam.IsRunning && !view.activeSelf && start.activeSelf);
 
